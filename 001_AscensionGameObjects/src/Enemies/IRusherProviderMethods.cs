@@ -1,0 +1,40 @@
+namespace Ascension.GameObjects.Enemies
+{
+    using XnaMathHelper = Microsoft.Xna.Framework.MathHelper;
+    using XnaVector3 = Microsoft.Xna.Framework.Vector3;
+
+    internal abstract class IRusherProviderMethods
+    {
+        public static void ReleaseRushers(IRusherProvider parent)
+        {
+            int numRushers;
+            numRushers= parent.RusherCapacity;
+
+            int dist = parent.Distance;
+            // Integer division happens before the float conversion: 7 rushers gives 51 degrees,
+            // not 51.43, and zero capacity throws DivideByZeroException.
+            float progression = 360 / numRushers;
+            float rotStamp = 0;
+
+            for (int i = 0; i < numRushers; i++)
+            {
+                XnaVector3 spawnLoc;
+                Rusher theBadGuy;
+
+                // Rotating (dist, dist) places each rusher dist*sqrt(2) from the parent, starting
+                // at 45 degrees; dist 100 puts them about 141 units out.
+                spawnLoc = ((EnemyObject)parent).Location + 
+                    XnaVector3.Transform(new XnaVector3(dist, dist, 0),
+                    Microsoft.Xna.Framework.Matrix.
+                    CreateRotationZ(XnaMathHelper.ToRadians(rotStamp)));
+                theBadGuy = new Rusher(new EnemyObject.EnemyParameters()
+                { EnemyType = ObjectType.RUSHER });
+                theBadGuy.Location = spawnLoc;
+                GameObjectManager.ReleaseTheHounds(theBadGuy);
+                rotStamp += progression;
+            }
+        }
+
+
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Ascension.GameObjects
+{
+    /// <summary>
+    /// Static registry of per-type settings, filled once from an XML list.
+    /// </summary>
+    public static class GameObjectSettings
+    {
+
+        const string loadPath = "object-settings.xml";
+
+        static Dictionary<ObjectType, ObjectInfo> objectParameters = new Dictionary<ObjectType, ObjectInfo>();
+
+        public static Dictionary<ObjectType, ObjectInfo> ObjectParameters { get { return GameObjectSettings.objectParameters; } set { } }
+
+        public static void ReadFromFile()
+        {
+            List<ObjectInfo> counter = new List<ObjectInfo>();
+            using (StreamReader reader = new StreamReader(loadPath))
+            {
+                var serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<ObjectInfo>));
+                counter.AddRange((List<ObjectInfo>)serializer.Deserialize(reader));
+            }
+
+            foreach (ObjectInfo parameters in counter)
+            {
+                // Dictionary.Add throws if the file lists an object type twice, or if this method
+                // runs a second time in one process.
+                objectParameters.Add(parameters.objectType, parameters);
+            }
+
+        }
+
+    }
+}
