@@ -1,4 +1,3 @@
-using Ascension.GameObjects.Projectiles;
 using GameLibrary.Audio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

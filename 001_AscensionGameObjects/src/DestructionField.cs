@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using GameLibrary.Audio;
 using System.Collections.Generic;
 using Ascension.GameObjects.Enemies;
-using ExtensionMethods;
+using Ascension.ExtensionMethods;
 
 namespace Ascension.GameObjects
 {

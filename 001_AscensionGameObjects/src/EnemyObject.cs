@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using GameLibrary;
 using GameLibrary.Rumble;
 using Ascension.GameObjects.Enemies;
 using static GameLibrary.Rumble.RumbleHandler;
@@ -198,7 +197,7 @@ namespace Ascension.GameObjects
             if (boundingSphere.Intersects(collidingObject.BoundingSphere))
             {
                 /* Reduce the enemy's vitality by the colliding object's info */
-                if (collidingObjectType == ObjectType.PLAYERSHIP)
+                if (collidingObjectType == ObjectType.PLAYER)
                 {
                     GameObjectManager.PlayerShip.ModifyVitality(-this.collisionDamage);
                     // Both sides lose vitality: the player takes this enemy's damage and the enemy

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameLibrary;
 using GameLibrary.Audio;
 using GameLibrary.ExplosionSystem;
 using Microsoft.Xna.Framework;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
-using Ascension.LevelSpawner;
 using GameLibrary.Camera;
 using GameLibrary.Rumble;
 using Ascension.ExtensionMethods;
@@ -14,7 +13,6 @@ using Ascension.GameObjects.Enemies.Boss;
 using GameLibrary.ExplosionSystem;
 using GameLibrary.Options;
 using GameLibrary.Audio;
-using Ascension.GameObjects.Weapon;
 
 namespace Ascension.GameObjects
 {

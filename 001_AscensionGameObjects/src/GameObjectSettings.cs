@@ -18,7 +18,7 @@ namespace Ascension.GameObjects
         public static void ReadFromFile()
         {
             List<ObjectInfo> counter = new List<ObjectInfo>();
-            using (StreamReader reader = new StreamReader(loadPath))
+            using (StreamReader reader = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(loadPath)))
             {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<ObjectInfo>));
                 counter.AddRange((List<ObjectInfo>)serializer.Deserialize(reader));

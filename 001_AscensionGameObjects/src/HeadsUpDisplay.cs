@@ -148,8 +148,6 @@ namespace Ascension.GameObjects
                     iconCurrentWeapon = iconRegenerator;
                     break;
 
-                // Shockwave has no icon of its own, so the previous icon stays on screen.
-                case PlayerObject.ActiveWeapon.SHOCKWAVE:
                 default:
                     break;
             }

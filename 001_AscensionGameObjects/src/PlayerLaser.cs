@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameLibrary.Audio;
-using GameLibrary.Particle;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

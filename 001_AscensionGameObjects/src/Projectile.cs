@@ -1,4 +1,3 @@
-using GameLibrary.Particle;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

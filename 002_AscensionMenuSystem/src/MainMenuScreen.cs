@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Ascension.MenuSystem.Languages;
 using Ascension.MenuSystem;
 using Ascension.MenuSystem.Screens;
-using GameLibrary;
 using GameLibrary.Options;
 
 namespace Ascension.MenuSystem

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using GameLibrary.Animation;
-using GameLibrary.Input;
 using GameLibrary.Audio;
 using GameLibrary.Options;
 using Ascension.GameObjects;
@@ -13,7 +11,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
 
 using Ascension.MenuSystem.Screens;
-using ExtensionMethods;
 
 using AudioEngine = GameLibrary.Audio.AudioEngine;
 
@@ -150,7 +147,7 @@ namespace Ascension.MenuSystem
 
             //Load reticle
             ObjectInfo info = new ObjectInfo();
-            info.objectType = ObjectType.Reticle;
+            info.objectType = ObjectType.RETICLE;
             info.speed = new Vector3(10.0f, 10.0f, 0.0f);
             myreticle = new Reticle(info);
         }
@@ -211,10 +208,10 @@ namespace Ascension.MenuSystem
         public override void Update(GameTime gameTime)
         {
             // Menu music starts only when nothing is playing, the game is not paused, BGM volume
-            // is not Zero and no AudioScreen is on the main stack.
+            // is not OFF and no AudioScreen is on the main stack.
             bool promosPlaying = screens.Exists((screenToCheck) => screenToCheck is AudioScreen);
 
-            if (!theAudioEngine.IsPlayingMusic && !IsPaused && options.BGMVolume != OptionSettings.Volume.Zero && !promosPlaying)
+            if (!theAudioEngine.IsPlayingMusic && !IsPaused && options.BGMVolume != OptionSettings.Volume.OFF && !promosPlaying)
                 theAudioEngine.PlaySong(AudioEngine.AudioTrack.MainMenu, options.BGMVolume, true);
 
             // The volume is reapplied every frame, so option changes take effect at once.
@@ -467,7 +464,7 @@ namespace Ascension.MenuSystem
             // alpha is cast to byte, so it must stay within 0 to 255.
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color((byte)0, (byte)0, (byte)0, (byte)alpha));
 
             spriteBatch.End();
         }

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using GameLibrary.Animation;
 
 using Ascension.MenuSystem.Languages;
 
@@ -155,7 +154,7 @@ namespace Ascension.MenuSystem
                                                           (int)textSize.Y + 32);
 
             // The background and the text share TransitionAlpha, so both fade in and out together.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);
 
             // Draw the message box text.
             spriteBatch.Begin();

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Ascension.GameObjects;
 using Ascension.GameObjects.Enemies;
 using Ascension.GameObjects.Enemies.Boss;
-using ExtensionMethods;
+using Ascension.ExtensionMethods;
 
 using System;
 
@@ -304,7 +304,7 @@ namespace Ascension.Levels
             EnemyObject.EnemyParameters tempParams = new EnemyObject.EnemyParameters();
             // Draws one of nine consecutive ObjectType values starting at Glider, so the enum
             // order from Glider onward decides which types can spawn.
-            int number = theRandom.Next(9) + (int)ObjectType.Glider;
+            int number = theRandom.Next(9) + (int)ObjectType.GLIDER;
             ObjectType theType = (ObjectType)number;
             tempParams.EnemyType = theType;
 
@@ -318,28 +318,28 @@ namespace Ascension.Levels
             #region conditional statements
             switch (theType)
             {
-                case ObjectType.Glider:
+                case ObjectType.GLIDER:
                     toReturn = new Glider(tempParams);
                     break;
-                case ObjectType.Rider:
+                case ObjectType.RIDER:
                     toReturn = new Rider(tempParams);
                     break;
-                case ObjectType.Pincer:
+                case ObjectType.PINCER:
                     toReturn = new Pincer(tempParams);
                     break;
-                case ObjectType.StealthFighter:
+                case ObjectType.STEALTH_FIGHTER:
                     toReturn = new StealthFighter(tempParams);
                     break;
-                case ObjectType.Rusher:
+                case ObjectType.RUSHER:
                     toReturn = new Rusher(tempParams);
                     break;
-                case ObjectType.Strafer:
+                case ObjectType.STRAFER:
                     toReturn = new Strafer(tempParams);
                     break;
-                case ObjectType.Pulsar:
+                case ObjectType.PULSAR:
                     toReturn = new Pulsar(tempParams);
                     break;
-                case ObjectType.Tank:
+                case ObjectType.TANK:
                     toReturn = new Tank(tempParams);
                     break;
             }
@@ -407,9 +407,9 @@ namespace Ascension.Levels
 
             endlessTextures = new List<Texture2D>();
             endlessLevelTrack = localManager.Load<Song>(levelFlavours[musicPath].BackgroundMusicPath);
-            // The chosen song replaces the VictorySong slot in the audio engine, so it plays
+            // The chosen song replaces the ENDLESS slot in the audio engine, so it plays
             // wherever that track is requested.
-            GameObjectManager.TheAudioEngine.ReplaceSong(GameLibrary.Audio.AudioEngine.AudioTrack.VictorySong, endlessLevelTrack);
+            GameObjectManager.TheAudioEngine.ReplaceSong(GameLibrary.Audio.AudioEngine.AudioTrack.ENDLESS, endlessLevelTrack);
 
             LightweightLevelFlavour theLevelFlavour = levelFlavours[bgPath];
 

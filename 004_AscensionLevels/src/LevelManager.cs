@@ -12,7 +12,6 @@ using Ascension.GameObjects;
 using Ascension.GameObjects.Enemies;
 using Ascension.GameObjects.Enemies.Boss;
 using Ascension;
-using GameLibrary;
 using GameLibrary.Options;
 namespace Ascension.Levels
 {
@@ -30,7 +29,7 @@ namespace Ascension.Levels
         private const int BUTTON_DIMENSION = 64;
         public enum LevelState
         {
-            INTRODUCING, STANDARD, BOSS_INCOMING, BOSS, FINAL_BOSS, FINAL_BOSS_PT_2, ENDING
+            INTRODUCING, STANDARD, BOSS_INCOMING, BOSS, FINAL_BOSS, FINAL_BOSS_PT_2, ENDING, CLEAR
         };
         private LevelState theState;
         /// <summary>
@@ -187,7 +186,7 @@ namespace Ascension.Levels
             else
             {
                 //update / create the final boss
-                BossFactory.TheFactory.CreateBoss(BossFactory.BossType.FINAL);
+                BossFactory.TheFactory.CreateBoss(BossFactory.BossType.FINAL_BOSS);
             }
 
             theState = LevelState.BOSS_INCOMING;
@@ -204,13 +203,13 @@ namespace Ascension.Levels
                 case BossFactory.BossStyle.NONE:
                     UpdateLevel = UpdateEnding;
                     break;
-                case BossFactory.BossStyle.INITIAL:
+                case BossFactory.BossStyle.STANDARD:
                     theState = LevelState.BOSS;
                     break;
-                case BossFactory.BossStyle.FINAL:
+                case BossFactory.BossStyle.FINAL_PHASE_ONE:
                     theState = LevelState.FINAL_BOSS;
                     break;
-                case BossFactory.BossStyle.FINAL_PT_2:
+                case BossFactory.BossStyle.FINAL_PHASE_TWO:
                     theState = LevelState.FINAL_BOSS_PT_2;
                     break;
                 default:
@@ -292,7 +291,7 @@ namespace Ascension.Levels
         public void LoadContent(ContentManager contentManager)
         {
             localManager = contentManager;
-            using (StreamReader reader = new StreamReader(LEVEL_FLAVOUR))
+            using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(LEVEL_FLAVOUR)))
             {
                 XmlSerializer flavourRetreiver = new XmlSerializer(typeof(List<LightweightLevelFlavour>));
               
@@ -315,7 +314,7 @@ namespace Ascension.Levels
             for (int levelIterator = 0; levelIterator < TOTAL_LEVELS; levelIterator++)
             {
                 string levelName = string.Format(@"Levels\level{0}.xml", levelIterator + 1);
-                StreamReader levelReader = new StreamReader(levelName);
+                StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
 
                 LightweightLevel theLwLevel = (LightweightLevel)levelDeserializer.Deserialize(levelReader);
                 List<Texture2D> theTextures = new List<Texture2D>();
@@ -357,7 +356,7 @@ namespace Ascension.Levels
         private BasicLevel GetSpecificLevel(int levelIterator, XmlSerializer deserializer, ContentManager contentManager)
         {
             string levelName = string.Format(@"Levels\level{0}.xml", levelIterator + 1);
-            StreamReader levelReader = new StreamReader(levelName);
+            StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
 
             LightweightLevel theLwLevel = (LightweightLevel)deserializer.Deserialize(levelReader);
             List<Texture2D> theTextures = new List<Texture2D>();
@@ -382,7 +381,7 @@ namespace Ascension.Levels
         private List<Encounter> RetrieveEncounters(int levelIndex)
         {
             string levelName = string.Format(@"Levels\level{0}.xml", levelIndex + 1);
-            StreamReader levelReader = new StreamReader(levelName);
+            StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
             XmlSerializer levelDeserializer = new XmlSerializer(typeof(LightweightLevel));
 
             LightweightLevel theLwLevel = (LightweightLevel)levelDeserializer.Deserialize(levelReader);

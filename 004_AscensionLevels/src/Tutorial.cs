@@ -92,7 +92,7 @@ namespace Ascension.Levels
             exitRequested = false;
 
             // Load Static Content:
-            tutFont = this.localManager.Load<SpriteFont>("Fonts\\font");
+            tutFont = this.localManager.Load<SpriteFont>("Fonts\\Font");
             tutorialBackground = this.localManager.Load<Texture2D>("MenuSystem\\pausebackground");
             buttonA = this.localManager.Load<Texture2D>("ControllerImages\\xboxControllerButtonA");
             buttonB = this.localManager.Load<Texture2D>("ControllerImages\\xboxControllerButtonB");
@@ -160,7 +160,7 @@ namespace Ascension.Levels
                 #region Parameter Setup
                 EnemyObject.EnemyParameters param = new EnemyObject.EnemyParameters()
                 {
-                    EnemyType = ObjectType.Pulsar,
+                    EnemyType = ObjectType.PULSAR,
                     XPos = multiple * pulsarWidth
                 };
                 #endregion
@@ -230,25 +230,25 @@ namespace Ascension.Levels
                 case TutorialState.REGENERATOR:
                     if (!GameObjectManager.PlayerShip.SpecialActive)
                     {
-                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.RegenWeapon);
+                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.REGENERATE);
                     }
                     return "The Regenerator restores vitality and increases speed.";
                 case TutorialState.HYPER_LASER:
                     if (!GameObjectManager.PlayerShip.SpecialActive)
                     {
-                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.HyperCannon);
+                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.HYPERLASER);
                     }
                     return "The Hyper Cannon fires a wide energy beam.";
                 case TutorialState.DEATH_BLOSSOM:
                     if (!GameObjectManager.PlayerShip.SpecialActive)
                     {
-                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.EnergyAura);
+                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.DEATHBLOSSOM);
                     }
                     return "The Energy Aura wraps the ship in a protective field.";
                 case TutorialState.DESTRUCTION_FIELD:
                     if (!GameObjectManager.PlayerShip.SpecialActive)
                     {
-                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.DestructFieldActivator);
+                        GameObjectManager.PlayerShip.ActivateSpecial(PlayerObject.ActiveWeapon.MISSILEPOD);
                     }
                     return "The Destruction Field creates a persisting damage area.";
                 case TutorialState.MORE_TARGETS:

@@ -78,7 +78,7 @@ namespace Ascension.GameObjects.Enemies
             }
             if (!outerShotFired && Math.Abs(previousLocation - offset) > Math.Abs(location.X - offset))
             {
-                Projectiles.BasicEnemyProjectile.AddNew(
+                BasicEnemyProjectile.AddNew(
                           this,
                           MathHelper.ToRadians(270)
                           );
@@ -98,7 +98,7 @@ namespace Ascension.GameObjects.Enemies
             }
             if (!innerShotFired && Math.Abs(previousLocation - offset) < Math.Abs(location.X - offset))
             {
-                Projectiles.BasicEnemyProjectile.AddTripleShot(
+                BasicEnemyProjectile.AddTripleShot(
                           this,
                           MathHelper.ToRadians(270)
                           );

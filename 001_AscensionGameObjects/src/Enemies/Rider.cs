@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Ascension.GameObjects.Enemies.EnemyWeapons;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ascension.GameObjects.Enemies.EnemyWeapons;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -4,21 +4,6 @@ using Microsoft.Xna.Framework;
 
 namespace SafeArea
 {
-    /// <summary>
-    /// Horizontal flags use the low nibble and vertical the high nibble. Left and Top are 0, the
-    /// default when no flag is set.
-    /// </summary>
-    [Flags]
-    public enum Alignment
-    {
-        Left = 0x00,
-        Right = 0x01,
-        HorizontalCenter = 0x02,
-        Top = 0x00,
-        Bottom = 0x10,
-        VerticalCenter = 0x20
-    }
-
     public class AlignedSpriteBatch : SpriteBatch
     {
         public AlignedSpriteBatch(GraphicsDevice graphicsDevice)

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Ascension.ExtensionMethods;
-using GameLibrary;
-using GameLibrary.Framework.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Linq;
-using Ascension.GameObjects.Systems;
 using GameLibrary.Options;
 using GameLibrary.Rumble;
 using Microsoft.Xna.Framework.Content;

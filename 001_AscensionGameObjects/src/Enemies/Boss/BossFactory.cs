@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using GameLibrary;
 using static GameLibrary.Rumble.RumbleHandler;
 
 namespace Ascension.GameObjects.Enemies.Boss

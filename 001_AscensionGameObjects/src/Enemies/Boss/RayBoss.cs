@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ExtensionMethods;
+using Ascension.ExtensionMethods;
 
 namespace Ascension.GameObjects.Enemies.Boss
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ascension.ExtensionMethods;
 using Microsoft.Xna.Framework;
-using ExtensionMethods;
 
 namespace Ascension.GameObjects.Enemies.Boss
 {
@@ -407,7 +406,7 @@ namespace Ascension.GameObjects.Enemies.Boss
             {
                 if (boundingSphere.Intersects(collidingObject.BoundingSphere))
                 {
-                    if (collidingObject.TypeOfObject == ObjectType.PLAYER_SHIP)
+                    if (collidingObject.TypeOfObject == ObjectType.PLAYER)
                     {
                         GameObjectManager.PlayerShip.ModifyVitality(-collisionDamage);
                     }
@@ -450,7 +449,7 @@ namespace Ascension.GameObjects.Enemies.Boss
         {
             // Satellites marked unused, whether detonated or shot down, leave the ring here each
             // frame.
-            global::ExtensionMethods.ListExtensions.RemoveAll(MySatellites, sat => sat.IsBeingUsed == false);
+            ListExtensions.RemoveAll(MySatellites, sat => sat.IsBeingUsed == false);
         }
 
         public void InitializeSatelliteParameters()

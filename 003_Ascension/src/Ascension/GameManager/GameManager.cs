@@ -6,13 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 
 using GameLibrary.Audio;
-using GameLibrary.CameraUtils;
-using GameLibrary.Datalog;
 using GameLibrary.Options;
-using GameLibrary.Physics;
-using GameLibrary.Profiling;
 using GameLibrary.Rumble;
-using GameLibrary.SuperNova;
 using Ascension.MenuSystem;
 using Ascension.MainGame;
 
@@ -103,7 +98,7 @@ namespace Ascension.GameManager
                        
             // Focus loss or the guide overlay pauses only during normal play; other progress
             // states keep updating even in the background.
-            if ((mainGame.Progress == MainGame.MainGame.ProgressStatus.NORMAL) && status == GameStatus.GAME)
+            if ((mainGame.Progress == MainGame.MainGame.GameProgress.STANDARD) && status == GameStatus.GAME)
             {
                 if (Guide.IsVisible || !Game.IsActive) 
                 {
@@ -188,7 +183,7 @@ namespace Ascension.GameManager
                 MenuSystemManager.IsPaused = true;
                 status = GameStatus.PAUSED;
                 gameIsPaused = true;
-                MenuSystemManager.SetGameStatus(status);
+                MenuSystemManager.SetGameStatus((MenuSystemManager.GameStatus)status);
                 menuSystemManager.CreateNewPauseScreen();                
             }
         }

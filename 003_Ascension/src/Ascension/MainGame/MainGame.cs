@@ -11,14 +11,13 @@ using Ascension.GameObjects;
 using Ascension.Levels;
 using Ascension.GameManager;
 using GameLibrary.Audio;
-using Ascension.GameObjects.Enemies.FireDevils;
 using GameLibrary.Camera;
 using Ascension.MenuSystem;
-using Ascension.GameObjects.PlayerShip;
 using GameLibrary.Options;
 using Ascension.GameObjects.Enemies.Boss;
-using GameLibrary.Information;
 using SafeArea;
+
+using AudioEngine = GameLibrary.Audio.AudioEngine;
 
 namespace Ascension.MainGame
 {
@@ -407,7 +406,7 @@ namespace Ascension.MainGame
             // LevelManager.GameType, which is copied from it in SetGameParameters.
             switch (theOptions.GameType)
             {
-                case OptionSettings.GameplayStyle.ARCADE:
+                case OptionSettings.GameplayStyle.CAMPAIGN:
                     UpdateStandardGameplayMusic();
                     break;
                 case OptionSettings.GameplayStyle.ENDLESS:
@@ -430,15 +429,6 @@ namespace Ascension.MainGame
                     // In the boss state the current song fades out instead of a new track
                     // starting.
                     theAudioEngine.FadeSongOut();
-                    break;
-                case LevelManager.LevelState.BASIC:
-                    theAudioEngine.PlaySong(AudioEngine.AudioTrack.LEVEL01, theOptions.BGMVolume, true);
-                    break;
-                case LevelManager.LevelState.TROLL:
-                    theAudioEngine.PlaySong(AudioEngine.AudioTrack.LEVEL02, theOptions.BGMVolume, true);
-                    break;
-                case LevelManager.LevelState.DEVIL:
-                    theAudioEngine.PlaySong(AudioEngine.AudioTrack.LEVEL03, theOptions.BGMVolume, true);
                     break;
                 default:
                     theAudioEngine.PlaySong(AudioEngine.GetProperTrack(levelManager.CurrentLevel), theOptions.BGMVolume, true);
@@ -465,7 +455,7 @@ namespace Ascension.MainGame
                 //  update level manager if the levelManager status does not
                 //  say the tutorial is completed.
 
-                levelInProgress = (levelManager.LevelStatus != LevelManager.LevelState.TUTORIALCOMPLETED);
+                levelInProgress = (levelManager.LevelStatus != LevelManager.LevelState.ENDING);
                 if (levelInProgress)
                 {
                     levelManager.Update(gameTime);
@@ -475,7 +465,7 @@ namespace Ascension.MainGame
                     levelManager.ExitFromTutorial = false;
                     theStatus = GameManager.GameManager.GameStatus.MENU;
                     GameManager.GameManager.MenuManager.ResetMenuSystem();
-                    MenuSystemManager.SetGameStatus(MenuSystemManager.GameStatus.MAIN);
+                    MenuSystemManager.SetGameStatus(MenuSystemManager.GameStatus.MENU);
                 }
                 //  process end of level if no enemies are remaining.
                 else if (GameObjectManager.EnemyObjects.Count <= 0 && BossFactory.TheFactory.BossIsActive == BossFactory.BossStyle.NONE)
@@ -551,7 +541,7 @@ namespace Ascension.MainGame
             //  return to menu and reset game objects.
             GameManager.GameManager.status = GameManager.GameManager.GameStatus.MENU;
             theStatus = GameManager.GameManager.GameStatus.MENU;
-            MenuSystemManager.SetGameStatus(GameManager.GameManager.status);
+            MenuSystemManager.SetGameStatus((MenuSystemManager.GameStatus)GameManager.GameManager.status);
             GameManager.GameManager.MenuManager.ResetMenuSystem();
         }
 
