@@ -1,0 +1,70 @@
+using Ascension.MenuSystem;
+using Ascension.MenuSystem.Screens;
+using GameLibrary.Options;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+namespace Ascension.Tests
+{
+    public class MenuTests
+    {
+        static bool Top<T>()
+        {
+            return GameScript.TopScreen is T && GameScript.TopScreen.ScreenState == ScreenState.Active;
+        }
+
+        [Fact]
+        public void Options_cycle_and_keep_their_values_after_back()
+        {
+            GameScript.Isolated(() =>
+            {
+                GameScript.Start().ToMainMenu()
+                    .Choose("Ascension - Options").Until("options", Top<OptionsMenuScreen>)
+                    .Choose("Reticle Speed: Standard")
+                    .Choose("Adjust Music Volume:  Medium")
+                    .Until("music louder", () => MediaPlayer.Volume == 1f)
+                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
+                    .Until("values kept", () =>
+                    {
+                        Assert.Equal(OptionSettings.reticleSpeed.FAST, GameScript.Menus.options.SelectedreticleSpeed);
+                        Assert.Equal(OptionSettings.Volume.HIGH, GameScript.Menus.options.BGMVolume);
+                        return true;
+                    })
+                    .Choose("Ascension - Options").Until("options", Top<OptionsMenuScreen>)
+                    .Choose("Reticle Speed: Fast")
+                    .Until("next step", () => GameScript.Menus.options.SelectedreticleSpeed == OptionSettings.reticleSpeed.VERY_FAST)
+                    .Run();
+            });
+        }
+
+        [Fact]
+        public void Exit_asks_first_no_returns_and_yes_quits()
+        {
+            GameScript.Isolated(() =>
+            {
+                GameScript.Start().ToMainMenu()
+                    .Choose("Exit").Until("confirm box", Top<MessageBoxScreen>)
+                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
+                    .Choose("Exit").Until("confirm box", Top<MessageBoxScreen>)
+                    .PressToQuit(Buttons.A)
+                    .Run();
+            });
+        }
+
+        [Fact]
+        public void Purchase_prompt_asks_the_marketplace_and_stays_in_trial()
+        {
+            GameScript.Isolated(() =>
+            {
+                GameScript.Start().ToMainMenu()
+                    .Choose("Purchase Full Version").Until("purchase prompt", Top<PurchaseScreen>)
+                    .Press(Buttons.A).Frames(10)
+                    .Until("still trial", () => Guide.IsTrialMode && Top<PurchaseScreen>())
+                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
+                    .Run();
+            });
+        }
+    }
+}
