@@ -385,6 +385,9 @@ namespace Ascension.MenuSystem
         }
         public void CreateNewPauseScreen()
         {
+            // The input is not read during play: catch it up, so the button that paused is not a
+            // new press for the pause menu.
+            input.Update();
             AddPauseScreen(new PauseScreen(), activePlayer);
            
             // The main stack is emptied without calling UnloadContent on its screens.
@@ -480,6 +483,8 @@ namespace Ascension.MenuSystem
                 RemoveScreen(screen);
 
             theAudioEngine.StopSong();
+            // As for the pause screen: the button that left the game is not a new press here.
+            input.Update();
             // Restores the same starting pair as the constructor. Because the manager is
             // initialized, their content loads immediately.
             AddScreen(new BackgroundScreen(), null);

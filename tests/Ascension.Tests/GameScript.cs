@@ -47,7 +47,7 @@ namespace Ascension.Tests
             var game = new AscensionGame();
             var pad = new VirtualGamePad(game) { UseKeyboard = false };
             game.Components.Add(pad);
-            var script = new GameScript(game, pad);
+            var script = Current = new GameScript(game, pad);
             game.Components.Add(script);
             return script;
         }
@@ -96,14 +96,22 @@ namespace Ascension.Tests
             }
         }
 
+        /// <summary>
+        /// The script of the game now running.
+        /// </summary>
+        public static GameScript Current { get; private set; }
+
         public static MenuSystemManager Menus
         {
             get { return Ascension.GameManager.GameManager.MenuManager; }
         }
 
+        /// <summary>
+        /// The screen on top of the stack in use: the pause stack while paused.
+        /// </summary>
         public static GameScreen TopScreen
         {
-            get { return Menus.screens.LastOrDefault(); }
+            get { return (MenuSystemManager.IsPaused ? Menus.pauseScreens : Menus.screens).LastOrDefault(); }
         }
 
         public GameScript Until(string what, Func<bool> done)
@@ -216,7 +224,8 @@ namespace Ascension.Tests
                 }
                 else if (++frames > FRAMES_PER_STEP)
                 {
-                    failure = "timed out waiting for: " + steps[current].What;
+                    failure = "timed out waiting for: " + steps[current].What + " (" + Ascension.GameManager.GameManager.Status +
+                        ", top screen " + TopScreen?.GetType().Name + ")";
                     current = steps.Count;
                 }
             }

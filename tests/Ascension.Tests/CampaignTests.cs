@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.Linq;
+using Ascension.GameObjects;
+using Ascension.GameObjects.Enemies.Boss;
+using Ascension.Levels;
+using Ascension.MenuSystem;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using Progress = Ascension.MainGame.MainGame.GameProgress;
+using Status = Ascension.GameManager.GameManager.GameStatus;
+
+namespace Ascension.Tests
+{
+    public class CampaignTests
+    {
+        const int FADE_FRAMES = 260;
+
+        static Ascension.MainGame.MainGame Main(GameScript script)
+        {
+            return GameScript.Field<Ascension.MainGame.MainGame>(GameScript.Field<Ascension.GameManager.GameManager>(script.TheGame, "gameManager"), "mainGame");
+        }
+
+        static LevelManager Levels(GameScript script)
+        {
+            return GameScript.Field<LevelManager>(Main(script), "levelManager");
+        }
+
+        static bool BackAtTheTitle()
+        {
+            return Ascension.GameManager.GameManager.Status == Status.MENU && GameScript.TopScreen is IntroScreen;
+        }
+
+        /// <summary>
+        /// Play Game, Normal, until level 1 is running.
+        /// </summary>
+        static GameScript Campaign(bool fullVersion = false)
+        {
+            GameScript script = GameScript.Start(fullVersion);
+            return script.ToMainMenu().Choose("Play Game").Choose("Normal")
+                .Until("level 1", () => Ascension.GameManager.GameManager.Status == Status.GAME && Levels(script).LevelStatus == LevelManager.LevelState.STANDARD);
+        }
+
+        /// <summary>
+        /// Destroys every enemy of the waves as it comes; holds once the level's boss is there.
+        /// </summary>
+        static bool WavesCleared()
+        {
+            foreach (EnemyObject enemy in GameObjectManager.EnemyObjects)
+                enemy.Vitality = 0;
+            return BossFactory.TheFactory.BossIsActive != BossFactory.BossStyle.NONE;
+        }
+
+        /// <summary>
+        /// Takes the fighting boss (or the final boss's current part) down to no health, noting
+        /// each boss seen; holds once the factory has no boss left.
+        /// </summary>
+        static bool BossDefeated(List<string> seen)
+        {
+            if (BossFactory.TheFactory.BossIsActive == BossFactory.BossStyle.NONE) return true;
+            Boss boss = GameScript.Field<Boss>(BossFactory.TheFactory, "currentBoss");
+            if (boss is FinalBoss final)
+                boss = GameScript.Field<Boss>(final, final.finalState == FinalBoss.FinalBossState.PHASE_ONE ? "rayBoss" : "webBoss");
+            if (seen.LastOrDefault() != boss.GetType().Name) seen.Add(boss.GetType().Name);
+            if (boss.baseLineBehavior == Boss.BaselineBehavior.STANDARD && boss.Vitality > 0) boss.Vitality = 0;
+            return false;
+        }
+
+        [Fact]
+        public void A_laser_destroys_an_enemy()
+        {
+            GameScript.Isolated(() =>
+            {
+                Campaign()
+                    .Until("a glider", () => GameObjectManager.EnemyObjects.Count > 0)
+                    .Do(() => GameScript.Current.Pad.RightTrigger = 1)
+                    .Until("a kill", () => GameObjectManager.PlayerShip.FlatScore > 0)
+                    .Until("by a laser", () => PlayerLaser.TheLasers.Count > 0 && GameObjectManager.PlayerShip.Vitality == GameObjectManager.PlayerShip.TotalVitality)
+                    .Run();
+            });
+        }
+
+        [Fact]
+        public void Level_end_offers_the_purchase_prompt_in_trial()
+        {
+            GameScript.Isolated(() =>
+            {
+                var seen = new List<string>();
+                GameScript script = Campaign();
+                script.Until("boss after the last wave", WavesCleared)
+                    .Until("boss defeated", () => BossDefeated(seen))
+                    .Until("level complete", () => Main(script).Progress == Progress.LEVELCOMPLETED)
+                    .Frames(FADE_FRAMES).Press(Buttons.A)
+                    .Until("purchase prompt", () => Main(script).Progress == Progress.MIDGAMEPURCHASE)
+                    .Press(Buttons.B).Until("title screen", BackAtTheTitle)
+                    .Run();
+                Assert.Equal(new[] { "ArmouredBoss" }, seen);
+            });
+        }
+
+        [Fact]
+        public void Full_version_plays_every_level_and_boss_to_the_win_screen()
+        {
+            GameScript.Isolated(() =>
+            {
+                var seen = new List<string>();
+                GameScript script = Campaign(fullVersion: true);
+                for (int level = 0; level < 4; level++)
+                {
+                    int next = level + 1;
+                    script.Until("boss after the last wave", WavesCleared)
+                        .Until("boss defeated", () => BossDefeated(seen))
+                        .Until("level complete", () => Main(script).Progress == Progress.LEVELCOMPLETED)
+                        .Frames(FADE_FRAMES).Press(Buttons.A);
+                    if (next < 4)
+                        script.Until("next level", () => Levels(script).CurrentLevel == next && Main(script).Progress == Progress.STANDARD);
+                }
+                script.Until("you win", () => Main(script).Progress == Progress.GAMECOMPLETED)
+                    .Frames(FADE_FRAMES).Press(Buttons.A).Until("title screen", BackAtTheTitle)
+                    .Run();
+                Assert.Equal(new[] { "ArmouredBoss", "SatelliteBoss", "AssembleBoss", "RayBoss", "WebBoss" }, seen);
+            });
+        }
+
+        [Fact]
+        public void Death_offers_a_continue_then_game_over()
+        {
+            GameScript.Isolated(() =>
+            {
+                GameScript script = Campaign();
+                int count = 0;
+                script.Do(() => GameObjectManager.PlayerShip.Vitality = 0)
+                    .Until("continue?", () => Main(script).Progress == Progress.PLAYERISDEAD)
+                    .Press(Buttons.A)
+                    .Until("level restarted", () => Main(script).Progress == Progress.STANDARD && GameObjectManager.PlayerShip.IsAlive)
+                    .Do(() => GameObjectManager.PlayerShip.Vitality = 0)
+                    .Until("continue? again", () => Main(script).Progress == Progress.PLAYERISDEAD)
+                    .Do(() => count = GameScript.Field<int>(Main(script), "continueTime"))
+                    .Press(Buttons.B)
+                    .Until("B counts down", () => GameScript.Field<int>(Main(script), "continueTime") < count)
+                    .Until("game over", () => GameScript.Field<int>(Main(script), "continueTime") == 0)
+                    .Frames(5).Press(Buttons.A).Until("title screen", BackAtTheTitle)
+                    .Run();
+            });
+        }
+
+        [Fact]
+        public void Pause_resumes_or_returns_to_the_menu()
+        {
+            GameScript.Isolated(() =>
+            {
+                Campaign()
+                    .Press(Buttons.Start)
+                    .Until("paused", () => Ascension.GameManager.GameManager.Status == Status.PAUSED && GameScript.TopScreen is PauseScreen)
+                    .Choose("Resume Game")
+                    .Until("playing", () => Ascension.GameManager.GameManager.Status == Status.GAME && !MenuSystemManager.IsPaused)
+                    .Press(Buttons.Start)
+                    .Until("paused", () => GameScript.TopScreen is PauseScreen)
+                    .Choose("Return to Main Menu").Until("title screen", BackAtTheTitle)
+                    .Run();
+            });
+        }
+    }
+}
