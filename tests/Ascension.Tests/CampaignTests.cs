@@ -80,6 +80,28 @@ namespace Ascension.Tests
         }
 
         [Fact]
+        public void An_enemy_that_rams_the_ship_hurts_it_and_one_that_leaves_the_field_is_dropped()
+        {
+            GameScript.Isolated(() =>
+            {
+                EnemyObject rammer = null, leaver = null;
+                Campaign()
+                    .Until("two enemies", () => GameObjectManager.EnemyObjects.Count >= 2)
+                    .Do(() =>
+                    {
+                        rammer = GameObjectManager.EnemyObjects[0];
+                        leaver = GameObjectManager.EnemyObjects[1];
+                        rammer.Location = GameObjectManager.PlayerShip.Location;
+                        leaver.Location = new Microsoft.Xna.Framework.Vector3(0, -5000, 0);
+                    })
+                    .Until("both gone", () => !GameObjectManager.EnemyObjects.Contains(rammer) && !GameObjectManager.EnemyObjects.Contains(leaver))
+                    .Run();
+                Assert.True(GameObjectManager.PlayerShip.Vitality <= GameObjectManager.PlayerShip.TotalVitality - rammer.CollisionDamage);
+                Assert.True(leaver.Vitality > 0);
+            });
+        }
+
+        [Fact]
         public void Level_end_offers_the_purchase_prompt_in_trial()
         {
             GameScript.Isolated(() =>
