@@ -413,17 +413,20 @@ static class Program
         Xnb(@"HudAssets\RotatingGauge", new[] { "EffectReader" }, 0, w => { w.Write7BitEncodedInt(1); w.Write(mgfx.Length); w.Write(mgfx); });
     }
 
-    // ---------------------------------------------------------------- audio (16-bit mono PCM, 22050 Hz)
-    static byte[] Tone(double seconds, double hz, double amplitude)
+    // ---------------------------------------------------------------- audio (16-bit PCM: effects mono 22050 Hz, songs stereo 44100 Hz)
+    static byte[] Tone(double seconds, double hz, double amplitude, int rate = 22050, int channels = 1)
     {
-        int n = (int)(seconds * 22050);
-        var pcm = new byte[n * 2];
+        int n = (int)(seconds * rate);
+        var pcm = new byte[n * 2 * channels];
         for (int i = 0; i < n; i++)
         {
-            double t = i / 22050.0, fade = Math.Min(1, Math.Min(t, seconds - t) / .02);
+            double t = i / (double)rate, fade = Math.Min(1, Math.Min(t, seconds - t) / .02);
             short s = (short)(Math.Sin(2 * Math.PI * hz * t) * amplitude * fade * 32767);
-            pcm[2 * i] = (byte)s;
-            pcm[2 * i + 1] = (byte)(s >> 8);
+            for (int c = 0; c < channels; c++)
+            {
+                pcm[2 * (i * channels + c)] = (byte)s;
+                pcm[2 * (i * channels + c) + 1] = (byte)(s >> 8);
+            }
         }
         return pcm;
     }
@@ -452,14 +455,15 @@ static class Program
         for (int i = 0; i < songs.Length; i++)
         {
             string asset = @"Music\" + songs[i];
-            int seconds = 5 + i % 6;
+            int seconds = 20 + i % 6;
             // Raw PCM through oggenc (vorbis-tools); a fixed serial number keeps the output stable.
+            // MonoGame streams songs in chunks of 44100 samples: at 44100 Hz stereo a chunk is short.
             var info = new ProcessStartInfo("oggenc") { RedirectStandardInput = true };
-            foreach (string a in new[] { "-Q", "-r", "-B", "16", "-C", "1", "-R", "22050", "-q", "0", "-s", "1", "-o", FilePath(asset, ".ogg"), "-" })
+            foreach (string a in new[] { "-Q", "-r", "-B", "16", "-C", "2", "-R", "44100", "-q", "0", "-s", "1", "-o", FilePath(asset, ".ogg"), "-" })
                 info.ArgumentList.Add(a);
             using (var p = Process.Start(info))
             {
-                p.StandardInput.BaseStream.Write(Tone(seconds, 110 * Math.Pow(2, i / 8.0), .12));
+                p.StandardInput.BaseStream.Write(Tone(seconds, 110 * Math.Pow(2, i / 8.0), .12, 44100, 2));
                 p.StandardInput.Close();
                 p.WaitForExit();
                 if (p.ExitCode != 0) throw new Exception("oggenc failed for " + asset);

@@ -310,8 +310,7 @@ namespace Ascension.Levels
 
             EnemyObject toReturn = new Rider(tempParams);
             // Starts the enemy just above the top edge by its bounding radius. This location is
-            // set on the first object only, and the switch below replaces it with a new object. A
-            // type not listed there keeps this Rider.
+            // set on the first object only, and the switch below replaces it with a new object.
             toReturn.Location = new Vector3(0, GameObject.AbsoluteScreenBoundings.Top + GameObjectSettings.ObjectParameters[theType].boundingSphere.Radius, 0);
             #endregion
 
@@ -341,6 +340,9 @@ namespace Ascension.Levels
                     break;
                 case ObjectType.TANK:
                     toReturn = new Tank(tempParams);
+                    break;
+                case ObjectType.LINKER:
+                    toReturn = new Linker(tempParams);
                     break;
             }
             #endregion
