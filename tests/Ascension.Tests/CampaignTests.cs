@@ -15,16 +15,6 @@ namespace Ascension.Tests
     {
         const int FADE_FRAMES = 260;
 
-        static Ascension.MainGame.MainGame Main(GameScript script)
-        {
-            return GameScript.Field<Ascension.MainGame.MainGame>(GameScript.Field<Ascension.GameManager.GameManager>(script.TheGame, "gameManager"), "mainGame");
-        }
-
-        static LevelManager Levels(GameScript script)
-        {
-            return GameScript.Field<LevelManager>(Main(script), "levelManager");
-        }
-
         static bool BackAtTheTitle()
         {
             return Ascension.GameManager.GameManager.Status == Status.MENU && GameScript.TopScreen is IntroScreen;
@@ -37,7 +27,7 @@ namespace Ascension.Tests
         {
             GameScript script = GameScript.Start(fullVersion);
             return script.ToMainMenu().Choose("Play Game").Choose("Normal")
-                .Until("level 1", () => Ascension.GameManager.GameManager.Status == Status.GAME && Levels(script).LevelStatus == LevelManager.LevelState.STANDARD);
+                .Until("level 1", () => Ascension.GameManager.GameManager.Status == Status.GAME && script.Levels.LevelStatus == LevelManager.LevelState.STANDARD);
         }
 
         /// <summary>
@@ -110,9 +100,9 @@ namespace Ascension.Tests
                 GameScript script = Campaign();
                 script.Until("boss after the last wave", WavesCleared)
                     .Until("boss defeated", () => BossDefeated(seen))
-                    .Until("level complete", () => Main(script).Progress == Progress.LEVELCOMPLETED)
+                    .Until("level complete", () => script.MainGame.Progress == Progress.LEVELCOMPLETED)
                     .Frames(FADE_FRAMES).Press(Buttons.A)
-                    .Until("purchase prompt", () => Main(script).Progress == Progress.MIDGAMEPURCHASE)
+                    .Until("purchase prompt", () => script.MainGame.Progress == Progress.MIDGAMEPURCHASE)
                     .Press(Buttons.B).Until("title screen", BackAtTheTitle)
                     .Run();
                 Assert.Equal(new[] { "ArmouredBoss" }, seen);
@@ -131,12 +121,12 @@ namespace Ascension.Tests
                     int next = level + 1;
                     script.Until("boss after the last wave", WavesCleared)
                         .Until("boss defeated", () => BossDefeated(seen))
-                        .Until("level complete", () => Main(script).Progress == Progress.LEVELCOMPLETED)
+                        .Until("level complete", () => script.MainGame.Progress == Progress.LEVELCOMPLETED)
                         .Frames(FADE_FRAMES).Press(Buttons.A);
                     if (next < 4)
-                        script.Until("next level", () => Levels(script).CurrentLevel == next && Main(script).Progress == Progress.STANDARD);
+                        script.Until("next level", () => script.Levels.CurrentLevel == next && script.MainGame.Progress == Progress.STANDARD);
                 }
-                script.Until("you win", () => Main(script).Progress == Progress.GAMECOMPLETED)
+                script.Until("you win", () => script.MainGame.Progress == Progress.GAMECOMPLETED)
                     .Frames(FADE_FRAMES).Press(Buttons.A).Until("title screen", BackAtTheTitle)
                     .Run();
                 Assert.Equal(new[] { "ArmouredBoss", "SatelliteBoss", "AssembleBoss", "RayBoss", "WebBoss" }, seen);
@@ -151,15 +141,15 @@ namespace Ascension.Tests
                 GameScript script = Campaign();
                 int count = 0;
                 script.Do(() => GameObjectManager.PlayerShip.Vitality = 0)
-                    .Until("continue?", () => Main(script).Progress == Progress.PLAYERISDEAD)
+                    .Until("continue?", () => script.MainGame.Progress == Progress.PLAYERISDEAD)
                     .Press(Buttons.A)
-                    .Until("level restarted", () => Main(script).Progress == Progress.STANDARD && GameObjectManager.PlayerShip.IsAlive)
+                    .Until("level restarted", () => script.MainGame.Progress == Progress.STANDARD && GameObjectManager.PlayerShip.IsAlive)
                     .Do(() => GameObjectManager.PlayerShip.Vitality = 0)
-                    .Until("continue? again", () => Main(script).Progress == Progress.PLAYERISDEAD)
-                    .Do(() => count = GameScript.Field<int>(Main(script), "continueTime"))
+                    .Until("continue? again", () => script.MainGame.Progress == Progress.PLAYERISDEAD)
+                    .Do(() => count = GameScript.Field<int>(script.MainGame, "continueTime"))
                     .Press(Buttons.B)
-                    .Until("B counts down", () => GameScript.Field<int>(Main(script), "continueTime") < count)
-                    .Until("game over", () => GameScript.Field<int>(Main(script), "continueTime") == 0)
+                    .Until("B counts down", () => GameScript.Field<int>(script.MainGame, "continueTime") < count)
+                    .Until("game over", () => GameScript.Field<int>(script.MainGame, "continueTime") == 0)
                     .Frames(5).Press(Buttons.A).Until("title screen", BackAtTheTitle)
                     .Run();
             });

@@ -114,6 +114,21 @@ namespace Ascension.Tests
             get { return (MenuSystemManager.IsPaused ? Menus.pauseScreens : Menus.screens).LastOrDefault(); }
         }
 
+        public static bool IsTop<T>()
+        {
+            return TopScreen is T && TopScreen.ScreenState == ScreenState.Active;
+        }
+
+        public Ascension.MainGame.MainGame MainGame
+        {
+            get { return Field<Ascension.MainGame.MainGame>(Field<Ascension.GameManager.GameManager>(TheGame, "gameManager"), "mainGame"); }
+        }
+
+        public Ascension.Levels.LevelManager Levels
+        {
+            get { return Field<Ascension.Levels.LevelManager>(MainGame, "levelManager"); }
+        }
+
         public GameScript Until(string what, Func<bool> done)
         {
             steps.Add((what, done));

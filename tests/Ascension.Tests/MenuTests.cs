@@ -10,29 +10,24 @@ namespace Ascension.Tests
 {
     public class MenuTests
     {
-        static bool Top<T>()
-        {
-            return GameScript.TopScreen is T && GameScript.TopScreen.ScreenState == ScreenState.Active;
-        }
-
         [Fact]
         public void Options_cycle_and_keep_their_values_after_back()
         {
             GameScript.Isolated(() =>
             {
                 GameScript.Start().ToMainMenu()
-                    .Choose("Ascension - Options").Until("options", Top<OptionsMenuScreen>)
+                    .Choose("Ascension - Options").Until("options", GameScript.IsTop<OptionsMenuScreen>)
                     .Choose("Reticle Speed: Standard")
                     .Choose("Adjust Music Volume:  Medium")
                     .Until("music louder", () => MediaPlayer.Volume == 1f)
-                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
+                    .Press(Buttons.B).Until("main menu again", GameScript.IsTop<MainMenuScreen>)
                     .Until("values kept", () =>
                     {
                         Assert.Equal(OptionSettings.reticleSpeed.FAST, GameScript.Menus.options.SelectedreticleSpeed);
                         Assert.Equal(OptionSettings.Volume.HIGH, GameScript.Menus.options.BGMVolume);
                         return true;
                     })
-                    .Choose("Ascension - Options").Until("options", Top<OptionsMenuScreen>)
+                    .Choose("Ascension - Options").Until("options", GameScript.IsTop<OptionsMenuScreen>)
                     .Choose("Reticle Speed: Fast")
                     .Until("next step", () => GameScript.Menus.options.SelectedreticleSpeed == OptionSettings.reticleSpeed.VERY_FAST)
                     .Run();
@@ -45,9 +40,9 @@ namespace Ascension.Tests
             GameScript.Isolated(() =>
             {
                 GameScript.Start().ToMainMenu()
-                    .Choose("Exit").Until("confirm box", Top<MessageBoxScreen>)
-                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
-                    .Choose("Exit").Until("confirm box", Top<MessageBoxScreen>)
+                    .Choose("Exit").Until("confirm box", GameScript.IsTop<MessageBoxScreen>)
+                    .Press(Buttons.B).Until("main menu again", GameScript.IsTop<MainMenuScreen>)
+                    .Choose("Exit").Until("confirm box", GameScript.IsTop<MessageBoxScreen>)
                     .PressToQuit(Buttons.A)
                     .Run();
             });
@@ -59,10 +54,10 @@ namespace Ascension.Tests
             GameScript.Isolated(() =>
             {
                 GameScript.Start().ToMainMenu()
-                    .Choose("Purchase Full Version").Until("purchase prompt", Top<PurchaseScreen>)
+                    .Choose("Purchase Full Version").Until("purchase prompt", GameScript.IsTop<PurchaseScreen>)
                     .Press(Buttons.A).Frames(10)
-                    .Until("still trial", () => Guide.IsTrialMode && Top<PurchaseScreen>())
-                    .Press(Buttons.B).Until("main menu again", Top<MainMenuScreen>)
+                    .Until("still trial", () => Guide.IsTrialMode && GameScript.IsTop<PurchaseScreen>())
+                    .Press(Buttons.B).Until("main menu again", GameScript.IsTop<MainMenuScreen>)
                     .Run();
             });
         }

@@ -16,21 +16,6 @@ namespace Ascension.Tests
 {
     public class ModeTests
     {
-        static Ascension.MainGame.MainGame Game(GameScript script)
-        {
-            return GameScript.Field<Ascension.MainGame.MainGame>(GameScript.Field<Ascension.GameManager.GameManager>(script.TheGame, "gameManager"), "mainGame");
-        }
-
-        static LevelManager Levels(GameScript script)
-        {
-            return GameScript.Field<LevelManager>(Game(script), "levelManager");
-        }
-
-        static bool Top<T>()
-        {
-            return GameScript.TopScreen is T && GameScript.TopScreen.ScreenState == ScreenState.Active;
-        }
-
         static bool Playing()
         {
             return MediaPlayer.State == MediaState.Playing;
@@ -45,7 +30,7 @@ namespace Ascension.Tests
                 Tutorial tutorial = null;
                 script.ToMainMenu().Choose("Tutorial")
                     .Until("tutorial", () => Ascension.GameManager.GameManager.Status == Status.GAME
-                        && (tutorial = GameScript.Field<Tutorial>(Levels(script), "theTutorial")) != null)
+                        && (tutorial = GameScript.Field<Tutorial>(script.Levels, "theTutorial")) != null)
                     .Press(Buttons.B).Until("first phase", () => tutorial.CurrentTutorial == "Welcome to Ascension.")
                     .Press(Buttons.A).Until("next phase", () => tutorial.CurrentTutorial.StartsWith("Use the left stick"))
                     .Press(Buttons.X).Until("three targets", () => GameObjectManager.EnemyObjects.Count(e => e is Pulsar) == 3)
@@ -82,7 +67,7 @@ namespace Ascension.Tests
                         return BossFactory.TheFactory.BossIsActive != BossFactory.BossStyle.NONE;
                     })
                     .Do(() => GameObjectManager.PlayerShip.Vitality = 0)
-                    .Until("score screen", () => Game(script).Progress == Progress.PLAYERISDEAD)
+                    .Until("score screen", () => script.MainGame.Progress == Progress.PLAYERISDEAD)
                     .Frames(60).Press(Buttons.A).ToMainMenu()
                     .Run();
             });
@@ -95,7 +80,7 @@ namespace Ascension.Tests
             {
                 string track = null;
                 GameScript.Start(fullVersion: true).ToMainMenu().Choose("Game Audio")
-                    .Until("audio screen plays", () => Top<AudioScreen>() && Playing())
+                    .Until("audio screen plays", () => GameScript.IsTop<AudioScreen>() && Playing())
                     .Press(Buttons.Y).Until("paused", () => MediaPlayer.State == MediaState.Paused)
                     .Press(Buttons.Y).Until("resumed", Playing)
                     .Press(Buttons.X).Until("stopped", () => MediaPlayer.State == MediaState.Stopped)
@@ -103,7 +88,7 @@ namespace Ascension.Tests
                     .Do(() => track = GameScript.Field<string>(GameScript.TopScreen, "currentTrack"))
                     .Choose("Track").Until("next track", () => Playing() && GameScript.Field<string>(GameScript.TopScreen, "currentTrack") != track)
                     .Choose("Volume").Until("louder", () => MediaPlayer.Volume == 2 / 3f)
-                    .Press(Buttons.B).Until("main menu", Top<MainMenuScreen>)
+                    .Press(Buttons.B).Until("main menu", GameScript.IsTop<MainMenuScreen>)
                     .Run();
             });
         }
