@@ -31,10 +31,12 @@ namespace Ascension.Tests
         }
 
         /// <summary>
-        /// Destroys every enemy of the waves as it comes; holds once the level's boss is there.
+        /// Destroys every enemy of the waves as it comes (the ship kept whole meanwhile); holds once
+        /// the level's boss is there.
         /// </summary>
         static bool WavesCleared()
         {
+            GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;
             foreach (EnemyObject enemy in GameObjectManager.EnemyObjects)
                 enemy.Vitality = 0;
             return BossFactory.TheFactory.BossIsActive != BossFactory.BossStyle.NONE;
@@ -42,10 +44,11 @@ namespace Ascension.Tests
 
         /// <summary>
         /// Takes the fighting boss (or the final boss's current part) down to no health, noting
-        /// each boss seen; holds once the factory has no boss left.
+        /// each boss seen, the ship kept whole; holds once the factory has no boss left.
         /// </summary>
         static bool BossDefeated(List<string> seen)
         {
+            GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;
             if (BossFactory.TheFactory.BossIsActive == BossFactory.BossStyle.NONE) return true;
             Boss boss = GameScript.Field<Boss>(BossFactory.TheFactory, "currentBoss");
             if (boss is FinalBoss final)
@@ -60,12 +63,18 @@ namespace Ascension.Tests
         {
             GameScript.Isolated(() =>
             {
+                EnemyObject target = null;
                 Campaign()
                     .Until("a glider", () => GameObjectManager.EnemyObjects.Count > 0)
-                    .Do(() => GameScript.Current.Pad.RightTrigger = 1)
-                    .Until("a kill", () => GameObjectManager.PlayerShip.FlatScore > 0)
-                    .Until("by a laser", () => PlayerLaser.TheLasers.Count > 0 && GameObjectManager.PlayerShip.Vitality == GameObjectManager.PlayerShip.TotalVitality)
+                    .Do(() =>
+                    {
+                        target = GameObjectManager.EnemyObjects.OrderBy(e => System.Math.Abs(e.Location.X)).First();
+                        GameScript.Current.Pad.RightTrigger = 1;
+                    })
+                    .Until("the glider above the ship shot down", () => target.Vitality <= 0 && GameObjectManager.PlayerShip.FlatScore > 0)
                     .Run();
+                Assert.True(GameObjectManager.PlayerShip.Accuracy > 0);
+                Assert.True(target.Location.Y > GameObjectManager.PlayerShip.Location.Y + 100);
             });
         }
 

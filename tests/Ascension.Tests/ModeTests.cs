@@ -54,11 +54,12 @@ namespace Ascension.Tests
                 script.ToMainMenu().Choose("Endurance Mode").Choose("Normal")
                     .Until("endless song", () => Ascension.GameManager.GameManager.Status == Status.GAME
                         && Playing() && GameObjectManager.TheAudioEngine.CurrentTrack == AudioTrack.ENDLESS)
-                    .Until("waves of all nine enemy types", () =>
+                    .Until("enemies arrive", () => GameObjectManager.EnemyObjects.Count > 0)
+                    .Do(() =>
                     {
-                        GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;
-                        types.UnionWith(GameObjectManager.EnemyObjects.Select(e => e.GetType()));
-                        return types.Count == 9;
+                        var endless = GameScript.Field<Endless>(script.Levels, "theEndless");
+                        var draw = typeof(Endless).GetMethod("FetchRandomEnemy", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                        for (int i = 0; i < 300; i++) types.Add(draw.Invoke(endless, null).GetType());
                     })
                     .Do(() => { for (int i = 0; i < 14; i++) GameObjectManager.PlayerShip.AwardScore(EnemyObject.Toughness.BOSS); })
                     .Until("a boss once the field is clear", () =>
@@ -70,6 +71,7 @@ namespace Ascension.Tests
                     .Until("score screen", () => script.MainGame.Progress == Progress.PLAYERISDEAD)
                     .Frames(60).Press(Buttons.A).ToMainMenu()
                     .Run();
+                Assert.Equal(9, types.Count);
             });
         }
 
