@@ -79,6 +79,26 @@ namespace Ascension.Tests
         }
 
         [Fact]
+        public void Shoulders_pick_the_special_weapon_and_the_left_trigger_fires_it_with_full_energy()
+        {
+            GameScript.Isolated(() =>
+            {
+                PlayerObject ship = null;
+                GameScript script = Campaign();
+                script.Do(() => ship = GameObjectManager.PlayerShip)
+                    .Press(Buttons.RightShoulder).Press(Buttons.RightShoulder).Press(Buttons.LeftShoulder)
+                    .Until("death blossom picked", () => ship.CurrentWeapon == PlayerObject.ActiveWeapon.DEATHBLOSSOM)
+                    .Press(Buttons.LeftTrigger)
+                    .Until("not without energy", () => !ship.SpecialActive)
+                    .Do(() => ship.points = ship.MaxWeaponEnergy)
+                    .Press(Buttons.LeftTrigger)
+                    .Until("death blossom fired", () => ship.SpecialActive && ship.specialWeapon is DeathBlossom && ship.Points == 0
+                        && GameObjectManager.TheRumbler.IsRumbling)
+                    .Run();
+            });
+        }
+
+        [Fact]
         public void An_enemy_that_rams_the_ship_hurts_it_and_one_that_leaves_the_field_is_dropped()
         {
             GameScript.Isolated(() =>
