@@ -15,11 +15,6 @@ namespace Ascension.Tests
     {
         const int FADE_FRAMES = 260;
 
-        static bool BackAtTheTitle()
-        {
-            return Ascension.GameManager.GameManager.Status == Status.MENU && GameScript.TopScreen is IntroScreen;
-        }
-
         /// <summary>
         /// Play Game, Normal, until level 1 is running.
         /// </summary>
@@ -132,7 +127,7 @@ namespace Ascension.Tests
                     .Until("level complete", () => script.MainGame.Progress == Progress.LEVELCOMPLETED)
                     .Frames(FADE_FRAMES).Press(Buttons.A)
                     .Until("purchase prompt", () => script.MainGame.Progress == Progress.MIDGAMEPURCHASE)
-                    .Press(Buttons.B).Until("title screen", BackAtTheTitle)
+                    .Press(Buttons.B).Until("title screen", GameScript.AtTheTitle)
                     .Run();
                 Assert.Equal(new[] { "ArmouredBoss" }, seen);
             });
@@ -156,7 +151,7 @@ namespace Ascension.Tests
                         script.Until("next level", () => script.Levels.CurrentLevel == next && script.MainGame.Progress == Progress.STANDARD);
                 }
                 script.Until("you win", () => script.MainGame.Progress == Progress.GAMECOMPLETED)
-                    .Frames(FADE_FRAMES).Press(Buttons.A).Until("title screen", BackAtTheTitle)
+                    .Frames(FADE_FRAMES).Press(Buttons.A).Until("title screen", GameScript.AtTheTitle)
                     .Run();
                 Assert.Equal(new[] { "ArmouredBoss", "SatelliteBoss", "AssembleBoss", "RayBoss", "WebBoss" }, seen);
             });
@@ -179,7 +174,7 @@ namespace Ascension.Tests
                     .Press(Buttons.B)
                     .Until("B counts down", () => GameScript.Field<int>(script.MainGame, "continueTime") < count)
                     .Until("game over", () => GameScript.Field<int>(script.MainGame, "continueTime") == 0)
-                    .Frames(5).Press(Buttons.A).Until("title screen", BackAtTheTitle)
+                    .Frames(5).Press(Buttons.A).Until("title screen", GameScript.AtTheTitle)
                     .Run();
             });
         }
@@ -196,7 +191,7 @@ namespace Ascension.Tests
                     .Until("playing", () => Ascension.GameManager.GameManager.Status == Status.GAME && !MenuSystemManager.IsPaused)
                     .Press(Buttons.Start)
                     .Until("paused", () => GameScript.TopScreen is PauseScreen)
-                    .Choose("Return to Main Menu").Until("title screen", BackAtTheTitle)
+                    .Choose("Return to Main Menu").Until("title screen", GameScript.AtTheTitle)
                     .Run();
             });
         }

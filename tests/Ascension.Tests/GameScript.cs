@@ -114,6 +114,14 @@ namespace Ascension.Tests
             get { return (MenuSystemManager.IsPaused ? Menus.pauseScreens : Menus.screens).LastOrDefault(); }
         }
 
+        /// <summary>
+        /// The menus are up with the "Press Start" intro on top.
+        /// </summary>
+        public static bool AtTheTitle()
+        {
+            return Ascension.GameManager.GameManager.Status == Status.MENU && TopScreen is IntroScreen;
+        }
+
         public static bool IsTop<T>()
         {
             return TopScreen is T && TopScreen.ScreenState == ScreenState.Active;
@@ -156,7 +164,7 @@ namespace Ascension.Tests
 
         public GameScript ToMainMenu()
         {
-            return Until("loading ends on the intro", () => Ascension.GameManager.GameManager.Status == Status.MENU && TopScreen is IntroScreen)
+            return Until("loading ends on the intro", AtTheTitle)
                 .Frames(30).Press(Buttons.A).Until("main menu", () => TopScreen is MainMenuScreen && TopScreen.ScreenState == ScreenState.Active);
         }
 
