@@ -141,9 +141,6 @@ namespace Ascension.GameObjects
 
         public void Initialize()
         {
-            // Set here as well as in LoadContent: the level files, loaded first, build enemies
-            // (Linker's shared SpriteBatch) that need the device.
-            graphicsDevice = theGame.GraphicsDevice;
             GameObject.CreateParameters(theGame.GraphicsDevice.Viewport);
         }
         /// <summary>

@@ -310,7 +310,8 @@ namespace Ascension.Levels
 
             EnemyObject toReturn = new Rider(tempParams);
             // Starts the enemy just above the top edge by its bounding radius. This location is
-            // set on the first object only, and the switch below replaces it with a new object.
+            // set on the first object only, and the switch below replaces it with a new object. A
+            // type not listed there keeps this Rider.
             toReturn.Location = new Vector3(0, GameObject.AbsoluteScreenBoundings.Top + GameObjectSettings.ObjectParameters[theType].boundingSphere.Radius, 0);
             #endregion
 
@@ -340,9 +341,6 @@ namespace Ascension.Levels
                     break;
                 case ObjectType.TANK:
                     toReturn = new Tank(tempParams);
-                    break;
-                case ObjectType.LINKER:
-                    toReturn = new Linker(tempParams);
                     break;
             }
             #endregion

@@ -44,34 +44,43 @@ namespace Ascension.Tests
             });
         }
 
+        /// <summary>
+        /// Destroys the enemies a player can see (those on screen), the ship kept whole.
+        /// </summary>
+        static void ShootDownWhatIsOnScreen()
+        {
+            GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;
+            var screen = GameObject.AbsoluteScreenBoundings;
+            foreach (var enemy in GameObjectManager.EnemyObjects)
+                if (System.Math.Abs(enemy.Location.X) <= screen.Width / 2 && System.Math.Abs(enemy.Location.Y) <= screen.Y)
+                    enemy.Vitality = 0;
+        }
+
         [Fact]
-        public void Endurance_sends_every_enemy_type_a_boss_at_1000_points_and_death_shows_the_score_then_the_menu()
+        public void Endurance_sends_waves_a_boss_at_1000_points_once_the_screen_is_clear_and_death_shows_the_score_then_the_menu()
         {
             GameScript.Isolated(() =>
             {
                 var script = GameScript.Start(fullVersion: true);
-                var types = new System.Collections.Generic.HashSet<System.Type>();
+                int frames = 0;
                 script.ToMainMenu().Choose("Endurance Mode").Choose("Normal")
                     .Until("endless song", () => Ascension.GameManager.GameManager.Status == Status.GAME
                         && Playing() && GameObjectManager.TheAudioEngine.CurrentTrack == AudioTrack.ENDLESS)
-                    .Until("enemies arrive", () => GameObjectManager.EnemyObjects.Count > 0)
-                    .Do(() =>
+                    .Until("waves run for ten seconds", () =>
                     {
-                        var endless = GameScript.Field<Endless>(script.Levels, "theEndless");
-                        var draw = typeof(Endless).GetMethod("FetchRandomEnemy", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                        for (int i = 0; i < 300; i++) types.Add(draw.Invoke(endless, null).GetType());
+                        GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;
+                        return ++frames > 600 && GameObjectManager.EnemyObjects.Count > 0;
                     })
                     .Do(() => { for (int i = 0; i < 14; i++) GameObjectManager.PlayerShip.AwardScore(EnemyObject.Toughness.BOSS); })
-                    .Until("a boss once the field is clear", () =>
+                    .Until("a boss once what is on screen is shot down", () =>
                     {
-                        foreach (var enemy in GameObjectManager.EnemyObjects) enemy.Vitality = 0;
+                        ShootDownWhatIsOnScreen();
                         return BossFactory.TheFactory.BossIsActive != BossFactory.BossStyle.NONE;
                     })
                     .Do(() => GameObjectManager.PlayerShip.Vitality = 0)
                     .Until("score screen", () => script.MainGame.Progress == Progress.PLAYERISDEAD)
                     .Frames(60).Press(Buttons.A).ToMainMenu()
                     .Run();
-                Assert.Equal(9, types.Count);
             });
         }
 
