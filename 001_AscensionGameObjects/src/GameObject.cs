@@ -120,12 +120,10 @@ namespace Ascension.GameObjects
         // Absolute boundaries (closest to screen boundaries)
         internal static bool IsWithinAbsoluteBoundaries(GameObject objectToCheck)
         {
-            // The rectangle has a negative height, so whether Contains matches depends on how
-            // Rectangle treats that height; coordinates are rounded to whole units first.
-            return absoluteScreenBoundings.Contains(
-                Convert.ToInt32(objectToCheck.location.X),
-                Convert.ToInt32(objectToCheck.location.Y)
-                );
+            // The rectangle has a negative height (Y grows upward), which Rectangle.Contains never
+            // matches, so each axis is tested between its own edges.
+            return IsWithinBoundaries(objectToCheck.location.X, absoluteScreenBoundings.Left, absoluteScreenBoundings.Right)
+                && IsWithinBoundaries(objectToCheck.location.Y, absoluteScreenBoundings.Bottom, absoluteScreenBoundings.Top);
         }
         /// <summary>
         /// This uses a world space where Y grows upward, so Top is the larger Y and Bottom the

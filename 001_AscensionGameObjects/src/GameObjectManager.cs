@@ -545,12 +545,12 @@ namespace Ascension.GameObjects
 
         public static void DestroyAllEnemies()
         {
-            // Returns on reaching a Boss, so enemies after it in the list keep their vitality.
+            // A Boss is passed over; every other enemy in the list is destroyed.
             foreach (EnemyObject enemyToUpdate in enemyObjects)
             {
                 if (enemyToUpdate is Boss)
                 {
-                    return;
+                    continue;
                 }
 
                 enemyToUpdate.Vitality = 0;

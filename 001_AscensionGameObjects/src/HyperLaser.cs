@@ -28,10 +28,9 @@ namespace Ascension.GameObjects
         private const byte INTERIOR_FADE_RATE = 4;
 
         /// <summary>
-        /// This is zero, so the charge ends on the first update where any time has elapsed, and the
-        /// alpha division can produce infinity or NaN before that cast.
+        /// The charge lasts two seconds, while the beam's interior fades in.
         /// </summary>
-        private const float CHARGE_TIME = 2000 * 0.0f;
+        private const float CHARGE_TIME = 2000;
         private const float COLLECTION_TIME = 500;
         private const float FADE_TIME = 1000;
 
@@ -223,10 +222,6 @@ namespace Ascension.GameObjects
 
         public void Update(GameTime gameTime)
         {
-            // Alphas are written into the segment arrays, which are rebuilt only while charging;
-            // after that only these copies change.
-            AdjustCentralAlpha();
-            AdjustInteriorAlpha();
             switch (theState)
             {
                 case HyperLaserState.INIT:
@@ -298,6 +293,11 @@ namespace Ascension.GameObjects
                     GameObjectManager.PlayerShip.SpecialActive = false;
                     break;
             }
+
+            // Alphas are written into the segment arrays after the state step, since charging
+            // rebuilds those arrays at full alpha.
+            AdjustCentralAlpha();
+            AdjustInteriorAlpha();
         }
 
         private void AdjustInteriorAlpha()
@@ -342,7 +342,7 @@ namespace Ascension.GameObjects
 
         public float PercentageComplete
         {
-            // Progress fraction over the total of 0 + 500 + 1000 ms.
+            // Progress fraction over the total of 2000 + 500 + 1000 ms.
             get { return (chargeTicker + collectionTicker + fadeTicker) / (CHARGE_TIME + COLLECTION_TIME + FADE_TIME); }
         }    
 

@@ -29,9 +29,8 @@ namespace Ascension.GameObjects
         public PlayerLaser(GameObject parent, Vector3 origin, Vector3 destination) :
             base(origin, destination, GameObjectSettings.ObjectParameters[ObjectType.BASICLASER])
         {
-            // This heading uses the sum of origin and destination, while travel below uses their
-            // difference.
-            orientation.Z = (float)Math.Atan2(origin.Y + destination.Y, origin.X + destination.X);
+            // The heading is the travel direction, from origin to destination.
+            orientation.Z = (float)Math.Atan2(destination.Y - origin.Y, destination.X - origin.X);
             trajectory = Vector3.Subtract(destination, origin);
             trajectory.Normalize();
 

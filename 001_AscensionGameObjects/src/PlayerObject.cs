@@ -399,7 +399,7 @@ namespace Ascension.GameObjects
 
         private void UpdateRotation()
         {
-            if (CurrentState.ThumbSticks.Left.Y == 0 && PreviousState.ThumbSticks.Left.X == 0)
+            if (CurrentState.ThumbSticks.Left.Y == 0 && CurrentState.ThumbSticks.Left.X == 0)
                 return;
 
             if (!(CurrentState.ThumbSticks.Equals(PreviousState.ThumbSticks)))

@@ -127,8 +127,11 @@ namespace Ascension.MenuSystem
 
             if (isExiting)
             {
-                // If the screen is going away to die, it should transition off.
-                ScreenManager.RemoveScreen(this);
+                // If the screen is going away to die, it should transition off, and it is
+                // removed once the transition has finished.
+                ScreenState = ScreenState.TransitionOff;
+                if (!UpdateTransition(gameTime, transitionOffTime, 1))
+                    ScreenManager.RemoveScreen(this);
             }
             else if (coveredByOtherScreen)
             {

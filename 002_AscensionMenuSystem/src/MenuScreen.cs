@@ -91,7 +91,8 @@ namespace Ascension.MenuSystem
             if (input.IsMenuUp(ControllingPlayer))
             {
                 // Clamped at the first entry. A non-selectable entry causes one further step, so
-                // only a single such neighbour is passed over.
+                // only a single such neighbour is passed over; past the first entry, the
+                // selection goes back to the entry below the skipped one.
                 selectedEntry--;
 
                 if (selectedEntry < 0)
@@ -99,6 +100,9 @@ namespace Ascension.MenuSystem
 
                 if (!menuEntries[selectedEntry].IsSelectable)
                     selectedEntry--;
+
+                if (selectedEntry < 0)
+                    selectedEntry += 2;
             }
 
             // Move to the next menu entry?
@@ -112,6 +116,10 @@ namespace Ascension.MenuSystem
 
                 if (!menuEntries[selectedEntry].IsSelectable)
                     selectedEntry++;
+
+                // Past the last entry, the selection goes back to the entry above the skipped one.
+                if (selectedEntry >= menuEntries.Count)
+                    selectedEntry -= 2;
             }            
 
             // Accept or cancel the menu? We pass in our ControllingPlayer, which may

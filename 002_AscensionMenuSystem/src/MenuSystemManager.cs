@@ -204,6 +204,12 @@ namespace Ascension.MenuSystem
             foreach (GameScreen screen in screens)
                 screen.UnloadContent();
 
+            foreach (GameScreen screen in loadingScreens)
+                screen.UnloadContent();
+
+            foreach (GameScreen screen in pauseScreens)
+                screen.UnloadContent();
+
         }
         public override void Update(GameTime gameTime)
         {

@@ -132,7 +132,7 @@ namespace Ascension.MenuSystem
             // Full-viewport overlay drawn first, so the panel and text sit on top of it.
             spriteBatch.Draw(ScreenManager.BlankOverlay, screen, ScreenManager.MasterTransparency);
 
-            spriteBatch.Draw(background, targetRectangle, new Color(new Vector4(Color.Gray.ToVector3(),200)));
+            spriteBatch.Draw(background, targetRectangle, new Color(new Vector4(Color.Gray.ToVector3(), 200 / 255f)));
 
             
 

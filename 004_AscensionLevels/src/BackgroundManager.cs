@@ -225,9 +225,9 @@ namespace Ascension.Levels
             }
             else
             {
-                // Single-screen mode swaps two textures instead of moving through the list. It
-                // compares against the unscaled height.
-                if (screenpos.Y > currentBackground.Height)
+                // Single-screen mode swaps two textures instead of moving through the list, once
+                // the current one, at its scaled height, has scrolled past.
+                if (screenpos.Y > currentBackground.Height * scaleFactor)
                 {
                     Texture2D toSwitch = nextBackground;
                     nextBackground = currentBackground;

@@ -250,14 +250,15 @@ namespace Ascension.Levels
                     break;
                 }
 
-                // If we haven't already found an acceptable column:
-                while (searched.Contains(column))
+                // If we haven't already found an acceptable column, and one is still untried:
+                while (searched.Contains(column) && searched.Count < TOTAL_COLUMNS)
                 {
                     #region loop its just random generation
                     // Child loop
                     column = theRandom.Next(TOTAL_COLUMNS);
                     #endregion
                 }
+                searched.Add(column);
             }
 
             return column;
@@ -308,11 +309,8 @@ namespace Ascension.Levels
             ObjectType theType = (ObjectType)number;
             tempParams.EnemyType = theType;
 
+            // A type not listed in the switch below keeps this Rider.
             EnemyObject toReturn = new Rider(tempParams);
-            // Starts the enemy just above the top edge by its bounding radius. This location is
-            // set on the first object only, and the switch below replaces it with a new object. A
-            // type not listed there keeps this Rider.
-            toReturn.Location = new Vector3(0, GameObject.AbsoluteScreenBoundings.Top + GameObjectSettings.ObjectParameters[theType].boundingSphere.Radius, 0);
             #endregion
 
             #region conditional statements
@@ -344,6 +342,9 @@ namespace Ascension.Levels
                     break;
             }
             #endregion
+
+            // Starts the enemy just above the top edge by its bounding radius.
+            toReturn.Location = new Vector3(0, GameObject.AbsoluteScreenBoundings.Top + GameObjectSettings.ObjectParameters[theType].boundingSphere.Radius, 0);
 
             return toReturn;
         }

@@ -314,7 +314,7 @@ namespace Ascension.Levels
             for (int levelIterator = 0; levelIterator < TOTAL_LEVELS; levelIterator++)
             {
                 string levelName = string.Format(@"Levels\level{0}.xml", levelIterator + 1);
-                StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
+                using StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
 
                 LightweightLevel theLwLevel = (LightweightLevel)levelDeserializer.Deserialize(levelReader);
                 List<Texture2D> theTextures = new List<Texture2D>();
@@ -356,7 +356,7 @@ namespace Ascension.Levels
         private BasicLevel GetSpecificLevel(int levelIterator, XmlSerializer deserializer, ContentManager contentManager)
         {
             string levelName = string.Format(@"Levels\level{0}.xml", levelIterator + 1);
-            StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
+            using StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
 
             LightweightLevel theLwLevel = (LightweightLevel)deserializer.Deserialize(levelReader);
             List<Texture2D> theTextures = new List<Texture2D>();
@@ -381,7 +381,7 @@ namespace Ascension.Levels
         private List<Encounter> RetrieveEncounters(int levelIndex)
         {
             string levelName = string.Format(@"Levels\level{0}.xml", levelIndex + 1);
-            StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
+            using StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
             XmlSerializer levelDeserializer = new XmlSerializer(typeof(LightweightLevel));
 
             LightweightLevel theLwLevel = (LightweightLevel)levelDeserializer.Deserialize(levelReader);

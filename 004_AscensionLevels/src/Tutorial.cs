@@ -133,6 +133,7 @@ namespace Ascension.Levels
             // Clears leftover practice targets so a restarted tutorial begins with an empty field.
             GameObjectManager.DestroyAllEnemies();
             theState = TutorialState.INTRO;
+            currentTutorial = GetProperTutorial();
         }
 
         #endregion

@@ -3,7 +3,10 @@ using System.Linq;
 using Ascension.GameObjects;
 using Ascension.GameObjects.Enemies.Boss;
 using Ascension.Levels;
+using Ascension.GameObjects.Enemies;
 using Ascension.MenuSystem;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using Progress = Ascension.MainGame.MainGame.GameProgress;
@@ -157,6 +160,109 @@ namespace Ascension.Tests
             });
         }
 
+        static readonly Microsoft.Xna.Framework.GameTime Frame =
+            new Microsoft.Xna.Framework.GameTime(System.TimeSpan.Zero, System.TimeSpan.FromMilliseconds(16));
+
+        static readonly EnemyObject.EnemyParameters BossSpawn = new EnemyObject.EnemyParameters { EnemyType = ObjectType.BOSS };
+
+        [Fact]
+        public void Bosses_keep_their_rules_in_play()
+        {
+            GameScript.Isolated(() =>
+            {
+                Campaign().Do(() =>
+                {
+                    PlayerObject ship = GameObjectManager.PlayerShip;
+
+                    // A boss whose last hit took it below zero is defeated: the ship no longer hurts it or itself on it.
+                    var defeated = new Boss(BossSpawn) { Vitality = -1, Location = ship.Location };
+                    defeated.Update(Frame);
+                    int vitality = ship.Vitality;
+                    Assert.False(defeated.HandleCollision(ship));
+                    Assert.Equal(vitality, ship.Vitality);
+
+                    // The final boss's second part starts where its first part was defeated.
+                    var final = new FinalBoss(BossSpawn);
+                    var ray = GameScript.Field<RayBoss>(final, "rayBoss");
+                    ray.Location = new Vector3(200, -100, 0);
+                    ray.Vitality = 0;
+                    final.Update(Frame);
+                    Assert.Equal(new Vector3(200, -100, 0), GameScript.Field<WebBoss>(final, "webBoss").Location);
+
+                    // A beam aimed from a point runs from it, away from the angle, with its edges across it.
+                    Beam.UsedAngles.Clear();
+                    var from = new Vector3(100, 50, 0);
+                    var beam = new Beam(from, 30, 0);
+                    var away = -new Vector3((float)System.Math.Cos(MathHelper.Pi / 6), (float)System.Math.Sin(MathHelper.Pi / 6), 0);
+                    Assert.True(Vector3.Distance(from + away * GameObject.AbsoluteScreenBoundings.Width, beam.StoppingPoint) < 0.5f);
+                    Vector3 edge = GameScript.Field<VertexPositionColor[]>(beam, "RenderBolt")[0].Position - from;
+                    Assert.True(System.Math.Abs(Vector3.Dot(edge, away)) < 0.01f);
+
+                    // A satellite boss whose ring has been shot away holds its fire.
+                    var satellites = new SatelliteBoss(BossSpawn) { baseLineBehavior = Boss.BaselineBehavior.STANDARD };
+                    satellites.MySatellites.ForEach(satellite => satellite.IsBeingUsed = false);
+                    for (int i = 0; i < 60; i++)
+                        satellites.Update(Frame);
+
+                    // The assembly boss's next scatter can still move its core, though the last one left its slot marked.
+                    var assembly = new AssembleBoss(BossSpawn);
+                    var grid = GameScript.Field<List<List<BossArmour>>>(assembly, "armourStructure");
+                    grid[2][2].MovementCycleComplete = true;
+                    GameScript.Call(assembly, "FetchNextOverallState");
+                    grid.ForEach(line => line.ForEach(tile => tile.MovementCycleComplete |= tile != grid[2][2]));
+                    var pick = new object[] { false, 0, 0 };
+                    Assert.NotNull(GameScript.Call(assembly, "FetchNextArmourPieceToMove", pick));
+                    Assert.True((bool)pick[0]);
+                }).Run();
+            });
+        }
+
+        [Fact]
+        public void The_ship_its_weapons_and_the_enemies_keep_their_rules_in_play()
+        {
+            GameScript.Isolated(() =>
+            {
+                GameScript script = Campaign();
+                script.Do(() => script.Pad.LeftStick = Vector2.UnitY).Frames(10)
+                    .Do(() => script.Pad.LeftStick = Vector2.UnitX).Frames(10)
+                    .Do(() =>
+                    {
+                        PlayerObject ship = GameObjectManager.PlayerShip;
+                        script.Pad.LeftStick = Vector2.Zero;
+
+                        // The heading follows the stick from straight up to straight right, halfway on the first frame.
+                        Assert.Equal(3 * MathHelper.PiOver4, ship.Orientation.Z, 3);
+
+                        // The hyper laser charges for a while, its interior fading in.
+                        var laser = new HyperLaser(GameObjectManager.graphicsDevice);
+                        laser.Update(Frame);
+                        laser.Update(Frame);
+                        Assert.Equal("CHARGING", GameScript.Field<object>(laser, "theState").ToString());
+                        Assert.True(GameScript.Field<VertexPositionColor[]>(laser, "interiorUpperSegment")[2].Color.A < 255);
+
+                        // A tank that escapes below the field in hard mode is dropped, with no rushers or points.
+                        GameObjectManager.IsHardMode = true;
+                        var tank = new Tank(new EnemyObject.EnemyParameters { EnemyType = ObjectType.TANK });
+                        GameObjectManager.IsHardMode = false;
+                        tank.Location = new Vector3(0, GameObject.MaxBoundings.Bottom - 1, 0);
+                        int score = ship.FlatScore, enemies = GameObjectManager.EnemyObjects.Count;
+                        tank.Update(Frame);
+                        tank.Update(Frame);
+                        Assert.False(tank.IsBeingUsed);
+                        Assert.Equal(score, ship.FlatScore);
+                        Assert.Equal(enemies, GameObjectManager.EnemyObjects.Count);
+
+                        // Destroying every enemy passes over a boss in the list and reaches those after it.
+                        var glider = new Glider(new EnemyObject.EnemyParameters { EnemyType = ObjectType.GLIDER });
+                        GameObjectManager.EnemyObjects.Insert(0, new Boss(BossSpawn));
+                        GameObjectManager.EnemyObjects.Add(glider);
+                        GameObjectManager.DestroyAllEnemies();
+                        GameObjectManager.EnemyObjects.RemoveAt(0);
+                        Assert.Equal(0, glider.Vitality);
+                    }).Run();
+            });
+        }
+
         [Fact]
         public void Death_offers_a_continue_then_game_over()
         {
@@ -173,6 +279,14 @@ namespace Ascension.Tests
                     .Do(() => count = GameScript.Field<int>(script.MainGame, "continueTime"))
                     .Press(Buttons.B)
                     .Until("B counts down", () => GameScript.Field<int>(script.MainGame, "continueTime") < count)
+                    .Do(() =>
+                    {
+                        // B on the frame of the timed tick that leaves one second: one tick only.
+                        GameScript.SetField(script.MainGame, "continueTime", 1);
+                        GameScript.SetField(script.MainGame, "timer", 1001);
+                        script.Pad.Hold(Buttons.B, true);
+                    })
+                    .Frames(3).Do(() => script.Pad.Hold(Buttons.B, false))
                     .Until("game over", () => GameScript.Field<int>(script.MainGame, "continueTime") == 0)
                     .Frames(5).Press(Buttons.A).Until("title screen", GameScript.AtTheTitle)
                     .Run();

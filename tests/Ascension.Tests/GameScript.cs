@@ -207,6 +207,31 @@ namespace Ascension.Tests
         }
 
         /// <summary>
+        /// Sets a non-public field, as the game's own code would on its next step.
+        /// </summary>
+        public static void SetField(object owner, string name, object value)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                if (field != null)
+                {
+                    field.SetValue(owner, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// Calls a non-public method; out arguments come back in args.
+        /// </summary>
+        public static object Call(object owner, string name, params object[] args)
+        {
+            return owner.GetType().GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(owner, args);
+        }
+
+        /// <summary>
         /// Presses a button that should make the game quit by itself.
         /// </summary>
         public GameScript PressToQuit(Buttons button)

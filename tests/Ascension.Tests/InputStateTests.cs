@@ -30,6 +30,32 @@ namespace Ascension.Tests
             Assert.False(input.IsMenuCancel(PlayerIndex.Three, out who));
         }
 
+        sealed class ThreeEntries : MenuScreen
+        {
+            public ThreeEntries() : base("menu", false)
+            {
+                for (int i = 0; i < 3; i++)
+                    menuEntries.Add(new MenuEntry("entry " + i, "entry"));
+            }
+        }
+
+        [Fact]
+        public void A_menu_move_past_an_entry_that_cannot_be_chosen_stays_in_the_list()
+        {
+            var menu = new ThreeEntries();
+            var entries = GameScript.Field<System.Collections.Generic.List<MenuEntry>>(menu, "menuEntries");
+            foreach (var end in new[] { entries[0], entries[2] })
+                typeof(MenuEntry).GetField("isSelectable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(end, false);
+            GameScript.SetField(menu, "selectedEntry", 1);
+            foreach (var move in new[] { Buttons.DPadUp, Buttons.DPadDown })
+            {
+                var input = new InputState();
+                input.CurrentGamePadStates[0] = Pad(move);
+                menu.HandleInput(input);
+                Assert.Equal(1, GameScript.Field<int>(menu, "selectedEntry"));
+            }
+        }
+
         [Fact]
         public void Menus_move_with_the_dpad_or_the_left_stick()
         {

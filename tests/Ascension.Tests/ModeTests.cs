@@ -39,6 +39,7 @@ namespace Ascension.Tests
                 for (int phase = 2; phase <= 12; phase++) script.Press(Buttons.A);
                 script.Until("the regenerator it describes", () => tutorial.CurrentTutorial.StartsWith("The Regenerator")
                         && GameObjectManager.PlayerShip.SpecialActive && GameObjectManager.PlayerShip.specialWeapon is Regenerator)
+                    .Do(() => tutorial.ResetTutorial()).Until("reset to the first phase", () => tutorial.CurrentTutorial == "Welcome to Ascension.")
                     .Press(Buttons.Y).ToMainMenu()
                     .Run();
             });
@@ -66,6 +67,12 @@ namespace Ascension.Tests
                 script.ToMainMenu().Choose("Endurance Mode").Choose("Normal")
                     .Until("endless song", () => Ascension.GameManager.GameManager.Status == Status.GAME
                         && Playing() && GameObjectManager.TheAudioEngine.CurrentTrack == AudioTrack.ENDLESS)
+                    .Until("an enemy", () => GameObjectManager.EnemyObjects.Count > 0)
+                    .Do(() =>
+                    {
+                        EnemyObject first = GameObjectManager.EnemyObjects[0];
+                        Assert.True(first.Location.Y <= GameObject.AbsoluteScreenBoundings.Top + first.BoundingSphere.Radius, "enters at the top edge");
+                    })
                     .Until("waves run for ten seconds", () =>
                     {
                         GameObjectManager.PlayerShip.Vitality = GameObjectManager.PlayerShip.TotalVitality;

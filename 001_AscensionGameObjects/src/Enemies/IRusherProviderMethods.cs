@@ -11,9 +11,9 @@ namespace Ascension.GameObjects.Enemies
             numRushers= parent.RusherCapacity;
 
             int dist = parent.Distance;
-            // Integer division happens before the float conversion: 7 rushers gives 51 degrees,
-            // not 51.43, and zero capacity throws DivideByZeroException.
-            float progression = 360 / numRushers;
+            // Float division spaces the rushers evenly: 7 rushers gives 51.43 degrees; with zero
+            // capacity the loop below releases none.
+            float progression = 360f / numRushers;
             float rotStamp = 0;
 
             for (int i = 0; i < numRushers; i++)

@@ -74,9 +74,10 @@ namespace Ascension.GameObjects.Enemies
                     BasicEnemyProjectile.GetPointInObject(location, boundingSphere.Radius),
                     BasicEnemyProjectile.GetAngleFacingPlayer(location));
             }
-            // Once below the bottom bound the tank is killed by setting vitality to 0.
+            // Once below the bottom bound the tank has escaped: it is dropped like any enemy that
+            // leaves the field, with no detonation, rushers or points.
             if (location.Y < maxBoundings.Bottom)
-                vitality = 0;
+                isBeingUsed = false;
         }
 
         internal static void HandleDrawableParameter(EnemyObject myobject)

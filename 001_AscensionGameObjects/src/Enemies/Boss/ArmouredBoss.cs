@@ -103,10 +103,10 @@ namespace Ascension.GameObjects.Enemies.Boss
         /// </summary>
         private void DoSpeedAssignment()
         {
-            float oldX = speed.X;
-            float oldY = speed.Y;
-            // The loop also rejects the old value, so the boss always changes course after
-            // parking.
+            // The old speed is taken back to its raw draw, so the loops compare like with like and
+            // reject it: the boss always changes course after parking.
+            float oldX = speed.X -= 6 * Math.Sign(speed.X);
+            float oldY = speed.Y -= 6 * Math.Sign(speed.Y);
             while (speed.X == oldX || speed.X == 0f)
                 speed.X = quickRandom.Next(-3,3);
             while (speed.Y == oldY || speed.Y == 0f)
@@ -524,7 +524,8 @@ namespace Ascension.GameObjects.Enemies.Boss
         {
             for (int index = 0; index < Beams.Count; index++)
             {
-                if (Beams[index].Status == Beam.BeamState.DONE) Beams.RemoveAt(index);
+                // Removing shifts the next beam into this slot, so index steps back to reach it.
+                if (Beams[index].Status == Beam.BeamState.DONE) Beams.RemoveAt(index--);
                 else
                 {
                     Beams[index].Status = Beam.BeamState.FADING_OUT;

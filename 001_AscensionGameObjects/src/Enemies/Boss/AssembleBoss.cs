@@ -231,16 +231,16 @@ namespace Ascension.GameObjects.Enemies.Boss
                 List<BossArmour> currentLine = armourStructure[i];
                 for (int j = 0; j < currentLine.Count; j++)
                 {
+                    // Clearing this flag makes every slot, the core slot included, available
+                    // again to FetchNextArmourPieceToMove.
+                    currentLine[j].MovementCycleComplete = false;
+
                     // Index 2 minus 2 is the centre, which is the core slot.
                     if (i - 2 == 0 && j - 2 == 0)
                         continue;
 
                     currentLine[j].Location = new Vector3(location.X + (i - 2) * boundingSphere.Radius * 2,
                                                           location.Y + (j - 2) * boundingSphere.Radius * 2, 0);
-                    // Clearing this flag makes every tile available again to
-                    // FetchNextArmourPieceToMove. The core slot is skipped here, so its flag keeps
-                    // whatever value the last scatter gave it.
-                    currentLine[j].MovementCycleComplete = false;
                 }
             }
 

@@ -195,16 +195,15 @@ namespace Ascension.GameObjects.Enemies.Boss
             usedAngles.Add(newAngle);
             newAngle = newAngle + angle;
 
-            // Here newAngle is in degrees and is converted for the stop point, but
-            // InitializeStartingPoint and InitializeStoppingPoint receive it in degrees as it is.
+            // Here newAngle is in degrees; the stop point and the edge vertices take it in radians.
             Vector3 stop = GetPointAlongHypotenuse(startingPoint, MathHelper.ToRadians(newAngle),
                 GameObject.AbsoluteScreenBoundings.Width);
             
-            // Negating mirrors the whole point through the origin, not about location.
-            stoppingPoint = Vector3.Negate(stop);
+            // The point is mirrored about location, so the beam runs from location away from it.
+            stoppingPoint = Vector3.Subtract(startingPoint, Vector3.Subtract(stop, startingPoint));
 
-            InitializeStartingPoint(startingPoint, newAngle);
-            InitializeStoppingPoint(stoppingPoint, newAngle);
+            InitializeStartingPoint(startingPoint, MathHelper.ToRadians(newAngle));
+            InitializeStoppingPoint(stoppingPoint, MathHelper.ToRadians(newAngle));
             InitializeArray();
 
             Vector3 finalDirectionalAngle = Vector3.Subtract(startingPoint, stoppingPoint);

@@ -220,8 +220,8 @@ namespace Ascension.GameObjects.Enemies.Boss
 
         public override bool HandleCollision(GameObject collidingObject)
         {
-            // Only an exact 0 stops collisions here; vitality below zero still goes through.
-            if (vitality == 0)
+            // A defeated boss, at zero vitality or below, no longer collides.
+            if (vitality <= 0)
             {
                 return false;
             }

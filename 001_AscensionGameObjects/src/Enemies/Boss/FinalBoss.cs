@@ -47,9 +47,9 @@ namespace Ascension.GameObjects.Enemies.Boss
                             EnemyType = ObjectType.BOSS
                         };                       
                         webBoss = new WebBoss(theParams);
-                        // The web boss starts where this composite currently sits, so phase two
+                        // The web boss starts where the ray boss was defeated, so phase two
                         // begins in place.
-                        webBoss.Location = location;
+                        webBoss.Location = rayBoss.Location;
                         webBoss.baseLineBehavior = BaselineBehavior.SWITCHING;
                     }
                     rayBoss.Update(gameTime);

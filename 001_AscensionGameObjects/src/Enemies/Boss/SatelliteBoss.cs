@@ -385,11 +385,9 @@ namespace Ascension.GameObjects.Enemies.Boss
             }
             fireTime += gameTime.ElapsedGameTime.Milliseconds;
 
-            // Every 500 ms a random satellite shoots at the player.
-            if (fireTime > FIRE_DELAY)
+            // Every 500 ms a random satellite shoots at the player, while any is left in the ring.
+            if (fireTime > FIRE_DELAY && MySatellites.Count > 0)
             {
-                // Random.Next throws if the ring is empty, so this depends on satellites existing
-                // outside the hit sequence.
                 Satellite sat = MySatellites[theRandom.Next(MySatellites.Count)];
 
                 BasicEnemyProjectile.AddNew(sat, BasicEnemyProjectile.GetAngleFacingPlayer(sat.Location));

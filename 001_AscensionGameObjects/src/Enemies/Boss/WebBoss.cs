@@ -277,14 +277,14 @@ namespace Ascension.GameObjects.Enemies.Boss
         #region Beam Control
         public void UpdateBeams(GameTime gameTime)
         {
-            // Removing at i shifts the next beam into slot i, so that beam skips its update this
-            // frame.
+            // Removing at i shifts the next beam into slot i, so i steps back to update that beam
+            // too.
             for (int i = 0; i < Beams.Count; i++)
             {
                 Beams[i].Update(gameTime);
                 if (Beams[i].Status == Beam.BeamState.DONE)
                 {
-                    Beams.RemoveAt(i);
+                    Beams.RemoveAt(i--);
                 }
             }
 

@@ -304,8 +304,9 @@ namespace Ascension.MainGame
                 DecrementContinueTimer();
             }
 
-            // Pressing B takes a tick off at once and also clears the accumulated time.
-            if (DecrementContinueCounterRequested())
+            // Otherwise pressing B takes a tick off at once and also clears the accumulated time;
+            // one tick a frame at most, so the count stops at zero.
+            else if (DecrementContinueCounterRequested())
             {
                 DecrementContinueTimer();
             }
