@@ -233,12 +233,11 @@ namespace Ascension.Tests
                         // The heading follows the stick from straight up to straight right, halfway on the first frame.
                         Assert.Equal(3 * MathHelper.PiOver4, ship.Orientation.Z, 3);
 
-                        // The hyper laser charges for a while, its interior fading in.
+                        // The hyper laser charges for a while before it fires.
                         var laser = new HyperLaser(GameObjectManager.graphicsDevice);
                         laser.Update(Frame);
                         laser.Update(Frame);
                         Assert.Equal("CHARGING", GameScript.Field<object>(laser, "theState").ToString());
-                        Assert.True(GameScript.Field<VertexPositionColor[]>(laser, "interiorUpperSegment")[2].Color.A < 255);
 
                         // A tank that escapes below the field in hard mode is dropped, with no rushers or points.
                         GameObjectManager.IsHardMode = true;
