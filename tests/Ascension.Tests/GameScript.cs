@@ -198,12 +198,7 @@ namespace Ascension.Tests
         /// </summary>
         public static T Field<T>(object owner, string name)
         {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-                if (field != null) return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
+            return (T)FieldOf(owner, name).GetValue(owner);
         }
 
         /// <summary>
@@ -211,14 +206,15 @@ namespace Ascension.Tests
         /// </summary>
         public static void SetField(object owner, string name, object value)
         {
+            FieldOf(owner, name).SetValue(owner, value);
+        }
+
+        static System.Reflection.FieldInfo FieldOf(object owner, string name)
+        {
             for (var type = owner.GetType(); type != null; type = type.BaseType)
             {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    field.SetValue(owner, value);
-                    return;
-                }
+                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (field != null) return field;
             }
             throw new MissingFieldException(owner.GetType().Name, name);
         }

@@ -45,7 +45,7 @@ namespace Ascension.Tests
             var menu = new ThreeEntries();
             var entries = GameScript.Field<System.Collections.Generic.List<MenuEntry>>(menu, "menuEntries");
             foreach (var end in new[] { entries[0], entries[2] })
-                typeof(MenuEntry).GetField("isSelectable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(end, false);
+                GameScript.SetField(end, "isSelectable", false);
             GameScript.SetField(menu, "selectedEntry", 1);
             foreach (var move in new[] { Buttons.DPadUp, Buttons.DPadDown })
             {
