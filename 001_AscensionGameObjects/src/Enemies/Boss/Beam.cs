@@ -196,14 +196,15 @@ namespace Ascension.GameObjects.Enemies.Boss
             newAngle = newAngle + angle;
 
             // Here newAngle is in degrees; the stop point and the edge vertices take it in radians.
-            Vector3 stop = GetPointAlongHypotenuse(startingPoint, MathHelper.ToRadians(newAngle),
+            float radians = MathHelper.ToRadians(newAngle);
+            Vector3 stop = GetPointAlongHypotenuse(startingPoint, radians,
                 GameObject.AbsoluteScreenBoundings.Width);
             
             // The point is mirrored about location, so the beam runs from location away from it.
             stoppingPoint = Vector3.Subtract(startingPoint, Vector3.Subtract(stop, startingPoint));
 
-            InitializeStartingPoint(startingPoint, MathHelper.ToRadians(newAngle));
-            InitializeStoppingPoint(stoppingPoint, MathHelper.ToRadians(newAngle));
+            InitializeStartingPoint(startingPoint, radians);
+            InitializeStoppingPoint(stoppingPoint, radians);
             InitializeArray();
 
             Vector3 finalDirectionalAngle = Vector3.Subtract(startingPoint, stoppingPoint);
