@@ -34,7 +34,7 @@ namespace Ascension.Tests
         static Dictionary<string, Type> AssetNames()
         {
             var repo = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(repo.FullName, "003_Ascension")))
+            while (!File.Exists(Path.Combine(repo.FullName, "Ascension", "Ascension.csproj")))
                 repo = repo.Parent;
             var names = new Dictionary<string, Type>();
             foreach (string file in Directory.EnumerateFiles(repo.FullName, "*.cs", SearchOption.AllDirectories))
@@ -45,7 +45,7 @@ namespace Ascension.Tests
                 foreach (Match m in Regex.Matches(File.ReadAllText(file), @"Load<(\w+)>\((@?)""([^""]+)""\)"))
                     names[m.Groups[2].Value == "@" ? m.Groups[3].Value : m.Groups[3].Value.Replace(@"\\", @"\")] = Types[m.Groups[1].Value];
             }
-            string flavours = Path.Combine(repo.FullName, "003_Ascension", "Levels", "levelflavours.xml");
+            string flavours = Path.Combine(repo.FullName, "Ascension", "Levels", "levelflavours.xml");
             if (File.Exists(flavours))
             {
                 var xml = XDocument.Load(flavours);

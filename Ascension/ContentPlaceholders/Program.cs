@@ -1,7 +1,7 @@
 // Writes the game's placeholder content straight in MonoGame 3.8.3's XNB formats (the readers in
 // MonoGame.Framework/Content/ContentReaders, MGFX v10 for OpenGL): textures, models, effects,
 // sound effects and songs (an .ogg made with oggenc beside each song's .xnb). Sprite fonts are
-// built separately by fonts.mgcb.  Usage: dotnet run --project 003_Ascension/ContentPlaceholders [contentDir]
+// built separately by fonts.mgcb.  Usage: dotnet run --project Ascension/ContentPlaceholders [contentDir]
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
