@@ -1,19 +1,11 @@
 namespace Ascension.GameObjects
 {
     using ExtensionMethods;
+    using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
+    using Microsoft.Xna.Framework.Graphics;
     using System;
     using System.Collections.Generic;
-    using XnaVector3 = Microsoft.Xna.Framework.Vector3;
-    using XnaMatrix = Microsoft.Xna.Framework.Matrix;
-    using XnaQuanternion = Microsoft.Xna.Framework.Quaternion;
-    using XnaRectangle = Microsoft.Xna.Framework.Rectangle;
-    using XnaVector2 = Microsoft.Xna.Framework.Vector2;
-    using XnaSpriteBatch = Microsoft.Xna.Framework.Graphics.SpriteBatch;
-    using XnaTexture2D = Microsoft.Xna.Framework.Graphics.Texture2D;
-    using XnaMathHelper = Microsoft.Xna.Framework.MathHelper;
-    using XnaColor = Microsoft.Xna.Framework.Color;
-    using XnaGraphicsDevice = Microsoft.Xna.Framework.Graphics.GraphicsDevice;
 
     /// <summary>
     /// Enemy bullets share one static list; AddNew and the spread helpers append to it, Update
@@ -51,11 +43,11 @@ namespace Ascension.GameObjects
         private static List<BasicEnemyProjectile> theseBasicEnemyProjectiles =
             new List<BasicEnemyProjectile>();
 
-        private static XnaTexture2D projectileImage;
-        private static XnaGraphicsDevice graphicsDevice;
-        private static XnaVector2 upperLeft;
-        private static XnaRectangle imageTarget;
-        private static XnaSpriteBatch spriteBatch;
+        private static Texture2D projectileImage;
+        private static GraphicsDevice graphicsDevice;
+        private static Vector2 upperLeft;
+        private static Rectangle imageTarget;
+        private static SpriteBatch spriteBatch;
 
         private static Random theRandom = new Random();
 
@@ -76,18 +68,18 @@ namespace Ascension.GameObjects
 
         #region Constructors
 
-        private BasicEnemyProjectile(XnaVector3 origin, float direction) : this(origin)
+        private BasicEnemyProjectile(Vector3 origin, float direction) : this(origin)
         {
 
             // Rotating UnitX by the direction gives a unit vector; direction NORTH gives about (0,
             // 1, 0).
-            trajectory = new XnaVector3(
-                XnaVector2.Transform ( XnaVector2.UnitX, 
-                    XnaMatrix.CreateRotationZ(direction)),0);
+            trajectory = new Vector3(
+                Vector2.Transform ( Vector2.UnitX, 
+                    Matrix.CreateRotationZ(direction)),0);
                
             // Speed is scaled component-wise by the unit trajectory, so each axis keeps its base
             // magnitude times the direction's cosine or sine.
-            speed = XnaVector3.Multiply(trajectory, speed);
+            speed = Vector3.Multiply(trajectory, speed);
 
             
         }
@@ -95,8 +87,8 @@ namespace Ascension.GameObjects
         /// <summary>
         /// Starts with zero speed here; the directional constructor then sets the velocity.
         /// </summary>
-        private BasicEnemyProjectile(XnaVector3 origin) :
-            base(origin, XnaVector3.Zero, GameObjectSettings.ObjectParameters[ObjectType.ENEMY_LASER])
+        private BasicEnemyProjectile(Vector3 origin) :
+            base(origin, Vector3.Zero, GameObjectSettings.ObjectParameters[ObjectType.ENEMY_LASER])
         {
             
 
@@ -111,7 +103,7 @@ namespace Ascension.GameObjects
             theseBasicEnemyProjectiles.Add(new BasicEnemyProjectile(parent.Location, direction));
         }
 
-        public static void AddNew(XnaVector3 location, float direction)
+        public static void AddNew(Vector3 location, float direction)
         {
             theseBasicEnemyProjectiles.Add(new BasicEnemyProjectile(location, direction));
         }
@@ -124,7 +116,7 @@ namespace Ascension.GameObjects
             }
         }
 
-        public static void AddNewBatch(XnaVector3 location, List<float> directions)
+        public static void AddNewBatch(Vector3 location, List<float> directions)
         {
             foreach (var direction in directions)
             {
@@ -138,9 +130,9 @@ namespace Ascension.GameObjects
         /// </summary>
         public static void AddTripleShot(GameObject parent, float primaryDirection)
         {
-            BasicEnemyProjectile.AddNew(parent, primaryDirection + XnaMathHelper.ToRadians(23));
+            BasicEnemyProjectile.AddNew(parent, primaryDirection + MathHelper.ToRadians(23));
             BasicEnemyProjectile.AddNew(parent, primaryDirection);
-            BasicEnemyProjectile.AddNew(parent, primaryDirection - XnaMathHelper.ToRadians(23));
+            BasicEnemyProjectile.AddNew(parent, primaryDirection - MathHelper.ToRadians(23));
         }
 
         /// <summary>
@@ -148,19 +140,19 @@ namespace Ascension.GameObjects
         /// </summary>
         public static void AddFiveWayShot(GameObject parent, float primaryDirection)
         {
-            BasicEnemyProjectile.AddNew(parent, primaryDirection + XnaMathHelper.ToRadians(45));
+            BasicEnemyProjectile.AddNew(parent, primaryDirection + MathHelper.ToRadians(45));
             BasicEnemyProjectile.AddTripleShot(parent, primaryDirection);
-            BasicEnemyProjectile.AddNew(parent, primaryDirection - XnaMathHelper.ToRadians(45));
+            BasicEnemyProjectile.AddNew(parent, primaryDirection - MathHelper.ToRadians(45));
         }
 
         /// <summary>
         /// Random.Next excludes its upper bound, so each offset lies in [-radius, radius - 1]; Z is
         /// always zero. A radius below 1 truncates to 0 and gives the location itself.
         /// </summary>
-        public static XnaVector3 GetPointInObject(XnaVector3 location, float radius)
+        public static Vector3 GetPointInObject(Vector3 location, float radius)
         {
-            XnaVector3 result;
-            result = XnaVector3.Zero;
+            Vector3 result;
+            result = Vector3.Zero;
             int offsetRadius;
             offsetRadius = (int)radius;
             result.X = theRandom.Next(-offsetRadius, offsetRadius);
@@ -171,11 +163,11 @@ namespace Ascension.GameObjects
             return result;
         }
 
-        internal static void LoadContent(XnaSpriteBatch batch, ContentManager content)
+        internal static void LoadContent(SpriteBatch batch, ContentManager content)
         {
-            upperLeft = new XnaVector2(20, 20);
+            upperLeft = new Vector2(20, 20);
 
-            projectileImage = content.Load<XnaTexture2D>("enemy_bullet");
+            projectileImage = content.Load<Texture2D>("enemy_bullet");
 
             spriteBatch = batch;
 
@@ -191,7 +183,7 @@ namespace Ascension.GameObjects
         /// <summary>
         /// Off-screen shots skip movement and stay flagged unused until Cleanup removes them.
         /// </summary>
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void Update(GameTime gameTime)
         {
             isBeingUsed = IsWithinExtendedBoundaries(this);
 
@@ -212,12 +204,12 @@ namespace Ascension.GameObjects
         /// Begin and End wrap the whole loop, so all bullets go out in one batch; LoadContent must
         /// run first or spriteBatch is null.
         /// </summary>
-        internal static void Draw(Microsoft.Xna.Framework.GameTime gameTime)
+        internal static void Draw(GameTime gameTime)
         {
             spriteBatch.Begin();
 
-            XnaVector3 location;
-            XnaRectangle target;
+            Vector3 location;
+            Rectangle target;
             
             for (int i = 0; i < theseBasicEnemyProjectiles.Count; i++)
             {
@@ -225,9 +217,9 @@ namespace Ascension.GameObjects
 
                 // Subtracting upperLeft moves the rectangle so the screen point sits at its
                 // centre.
-                target = new XnaRectangle( (int)(location.X - upperLeft.X) ,
+                target = new Rectangle( (int)(location.X - upperLeft.X) ,
                     (int)(location.Y - upperLeft.Y), offset, offset);
-                spriteBatch.Draw(projectileImage, target, XnaColor.White);
+                spriteBatch.Draw(projectileImage, target, Color.White);
             }
 
             spriteBatch.End();
@@ -243,7 +235,7 @@ namespace Ascension.GameObjects
         /// around. Example: player directly east gives atan2(0, -d) = pi, so the result is 0, i.e.
         /// EAST.
         /// </summary>
-        internal static float GetAngleFacingPlayer(XnaVector3 vector3)
+        internal static float GetAngleFacingPlayer(Vector3 vector3)
         {
             float result;
             result = (float)Math.Atan2(
@@ -256,10 +248,10 @@ namespace Ascension.GameObjects
         /// The array holds a snapshot of world matrices in list order, sized to the count at call
         /// time.
         /// </summary>
-        internal static XnaMatrix[] FetchTransforms()
+        internal static Matrix[] FetchTransforms()
         {
-            XnaMatrix[] result;
-            result = new XnaMatrix[BasicEnemyProjectile.theseBasicEnemyProjectiles.Count];
+            Matrix[] result;
+            result = new Matrix[BasicEnemyProjectile.theseBasicEnemyProjectiles.Count];
             for (int i = 0; i < theseBasicEnemyProjectiles.Count; i++)
             {
                 result[i] = theseBasicEnemyProjectiles[i].world;
@@ -268,9 +260,9 @@ namespace Ascension.GameObjects
 
         }
 
-        internal static void AddEightWayOmniShot(XnaVector3 location)
+        internal static void AddEightWayOmniShot(Vector3 location)
         {
-            XnaVector3 spawnLoc;
+            Vector3 spawnLoc;
             spawnLoc = location;
             List<float> result;
             result = new List<float>();

@@ -1,7 +1,6 @@
 namespace Ascension.GameObjects.Enemies
 {
-    using XnaMathHelper = Microsoft.Xna.Framework.MathHelper;
-    using XnaVector3 = Microsoft.Xna.Framework.Vector3;
+    using Microsoft.Xna.Framework;
 
     internal abstract class IRusherProviderMethods
     {
@@ -18,15 +17,14 @@ namespace Ascension.GameObjects.Enemies
 
             for (int i = 0; i < numRushers; i++)
             {
-                XnaVector3 spawnLoc;
+                Vector3 spawnLoc;
                 Rusher theBadGuy;
 
                 // Rotating (dist, dist) places each rusher dist*sqrt(2) from the parent, starting
                 // at 45 degrees; dist 100 puts them about 141 units out.
                 spawnLoc = ((EnemyObject)parent).Location + 
-                    XnaVector3.Transform(new XnaVector3(dist, dist, 0),
-                    Microsoft.Xna.Framework.Matrix.
-                    CreateRotationZ(XnaMathHelper.ToRadians(rotStamp)));
+                    Vector3.Transform(new Vector3(dist, dist, 0),
+                    Matrix.CreateRotationZ(MathHelper.ToRadians(rotStamp)));
                 theBadGuy = new Rusher(new EnemyObject.EnemyParameters()
                 { EnemyType = ObjectType.RUSHER });
                 theBadGuy.Location = spawnLoc;

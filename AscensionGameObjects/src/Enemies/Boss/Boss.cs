@@ -1,16 +1,7 @@
 namespace Ascension.GameObjects.Enemies.Boss
 {
-    using XnaBoundingSphere = Microsoft.Xna.Framework.BoundingSphere;
-    using XnaColor = Microsoft.Xna.Framework.Color;
-    using XnaGameTime = Microsoft.Xna.Framework.GameTime;
-    using XnaMathHelper = Microsoft.Xna.Framework.MathHelper;
-    using XnaMatrix = Microsoft.Xna.Framework.Matrix;
-    using XnaModel = Microsoft.Xna.Framework.Graphics.Model;
-    using XnaRectangle = Microsoft.Xna.Framework.Rectangle;
-    using XnaSpriteBatch = Microsoft.Xna.Framework.Graphics.SpriteBatch;
-    using XnaVector2 = Microsoft.Xna.Framework.Vector2;
-    using XnaVector3 = Microsoft.Xna.Framework.Vector3;
-    using XnaTexture2D = Microsoft.Xna.Framework.Graphics.Texture2D;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
 
     /// <summary>
     /// States run INTRODUCING, SWITCHING, STANDARD, RETREATING, FINISHED; damage lands only while
@@ -26,12 +17,12 @@ namespace Ascension.GameObjects.Enemies.Boss
         protected const int RETREAT_SPEED = 3;
 
         protected const int CORE_RADIUS = 40;
-        private static XnaColor VULNERABLE = XnaColor.LawnGreen;
-        private static XnaColor INVULNERABLE = XnaColor.Crimson;
+        private static Color VULNERABLE = Color.LawnGreen;
+        private static Color INVULNERABLE = Color.Crimson;
         /// <summary>
         /// Half-size offset that centres a sprite of CORE_RADIUS-based size.
         /// </summary>
-        private static readonly XnaVector2 upperLeft = new XnaVector2(CORE_RADIUS, CORE_RADIUS);
+        private static readonly Vector2 upperLeft = new Vector2(CORE_RADIUS, CORE_RADIUS);
 
         private const float ROTATION_RATE = 0.03f;
 
@@ -47,17 +38,17 @@ namespace Ascension.GameObjects.Enemies.Boss
         internal BaselineBehavior baseLineBehavior;
 
         // PRIVATE
-        private XnaSpriteBatch spriteBatch;
+        private SpriteBatch spriteBatch;
 
         // PROTECTED
-        protected static XnaModel core;
+        protected static Model core;
         protected bool isVulnerable = true;
 
         // INTERNAL
-        internal static XnaModel coreInvulnerable;
-        internal static XnaModel coreInvulnerableAura;
-        internal static XnaModel coreVulnerable;
-        internal static XnaModel coreVulnerableAura;
+        internal static Model coreInvulnerable;
+        internal static Model coreInvulnerableAura;
+        internal static Model coreVulnerable;
+        internal static Model coreVulnerableAura;
 
 
         #endregion Fields
@@ -67,7 +58,7 @@ namespace Ascension.GameObjects.Enemies.Boss
 
         public bool IsVulnerable { get { return isVulnerable; } }
         public static int CoreRadius { get { return CORE_RADIUS; } }
-        public static XnaModel Core { get { return core; } set { core = value; } }
+        public static Model Core { get { return core; } set { core = value; } }
 
         public BaselineBehavior BaseLineBehavior { get { return baseLineBehavior; }
             set { baseLineBehavior = value; } }
@@ -84,11 +75,11 @@ namespace Ascension.GameObjects.Enemies.Boss
         {
             // The sphere is built at the spawn location; UpdateModelParameters recentres it every
             // frame.
-            boundingSphere = new XnaBoundingSphere(location, CORE_RADIUS);
+            boundingSphere = new BoundingSphere(location, CORE_RADIUS);
 
             // Stays invulnerable through the intro until SWITCHING.
             isVulnerable = false;
-            spriteBatch = new XnaSpriteBatch(GameObjectManager.graphicsDevice);
+            spriteBatch = new SpriteBatch(GameObjectManager.graphicsDevice);
 
             // These checks run in the base constructor, so a subclass that implements them
             // initializes before its own constructor body runs.
@@ -110,7 +101,7 @@ namespace Ascension.GameObjects.Enemies.Boss
         }
 
 
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void Update(GameTime gameTime)
         {
             switch (baseLineBehavior)
             {
@@ -165,36 +156,36 @@ namespace Ascension.GameObjects.Enemies.Boss
           
         }
 
-        private void UpdateModelParameters(XnaGameTime gameTime)
+        private void UpdateModelParameters(GameTime gameTime)
         {
             boundingSphere.Center = location;
             // Spins a fixed amount per call, not per elapsed time, so spin speed follows the frame
             // rate.
             orientation.Z += ROTATION_RATE;
-            yawPitchRoll = XnaMatrix.CreateFromYawPitchRoll(orientation.Y, orientation.X, orientation.Z);
-            position = XnaMatrix.CreateTranslation(location);
+            yawPitchRoll = Matrix.CreateFromYawPitchRoll(orientation.Y, orientation.X, orientation.Z);
+            position = Matrix.CreateTranslation(location);
 
             scaleFactor = 2f;
-            scale = XnaMatrix.CreateScale(scaleFactor);
+            scale = Matrix.CreateScale(scaleFactor);
 
             // Scale is applied before translation, so the model scales about its own origin and
             // then moves to location.
-            world = XnaMatrix.Identity * yawPitchRoll * scale * position;
+            world = Matrix.Identity * yawPitchRoll * scale * position;
         }
 
-        protected override void EasyMode(Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void EasyMode(GameTime gameTime)
         {
             
         }
 
-        protected override void HardMode(Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void HardMode(GameTime gameTime)
         {
            
         }
 
         
 
-        private BaselineBehavior ProcessRetreat(XnaGameTime gameTime)
+        private BaselineBehavior ProcessRetreat(GameTime gameTime)
         {
             // Moves by Y += RETREAT_SPEED until it reaches AbsoluteScreenBoundings.Top; intro
             // moves Y downward toward 0.
@@ -208,7 +199,7 @@ namespace Ascension.GameObjects.Enemies.Boss
 
 
 
-        private BaselineBehavior ProcessIntroduction(XnaGameTime gameTime)
+        private BaselineBehavior ProcessIntroduction(GameTime gameTime)
         {
             if (location.Y > 0)
             {
@@ -275,7 +266,7 @@ namespace Ascension.GameObjects.Enemies.Boss
         /// Static so callers pass the vulnerability state and world matrix; only the model choice
         /// depends on vulnerability.
         /// </summary>
-        public static void Draw(XnaGameTime gameTime, bool isVulnerable, XnaMatrix world)
+        public static void Draw(GameTime gameTime, bool isVulnerable, Matrix world)
         {
             if (isVulnerable)
             {
