@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameLibrary.Audio;
@@ -82,8 +83,8 @@ namespace Ascension.GameObjects
             device = GameObjectManager.graphicsDevice;
 
             orientation.Z = parent.Cannon.Orientation.Z;
-            orientation.Z += (float)System.Math.PI;
-            orientation.Y = 90.0f * ((float)System.Math.PI / 180.0f);
+            orientation.Z += (float)Math.PI;
+            orientation.Y = 90.0f * ((float)Math.PI / 180.0f);
 
             trajectory = Vector3.Subtract(destination, origin);
             trajectory.Normalize();
@@ -143,8 +144,8 @@ namespace Ascension.GameObjects
                     time += gameTime.ElapsedGameTime.Milliseconds;
 
                     // Spin graphic
-                    orientation.X += (float)System.Math.PI;
-                    orientation.Y += (float)System.Math.PI;
+                    orientation.X += (float)Math.PI;
+                    orientation.Y += (float)Math.PI;
 
                     if (time >= MAX_DURATION)
                     {

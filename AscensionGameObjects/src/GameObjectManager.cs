@@ -127,15 +127,15 @@ namespace Ascension.GameObjects
 
             //Loading Instanced Models
 
-            Enemies.Tank.instancedTankModel = contentManager.Load<Model>(@"InstancedModels\tank");
-            Enemies.Satellite.instancedSatelliteModel = contentManager.Load<Model>(@"InstancedModels\satellite2");
-            Enemies.Rusher.instancedRusherModel = contentManager.Load<Model>(@"InstancedModels\rusher");
-            Enemies.Pulsar.instancedPulsarModel = contentManager.Load<Model>(@"sphere");
-            Enemies.Strafer.instancedStraferModel = contentManager.Load<Model>(@"InstancedModels\strafer");
-            Enemies.StealthFighter.instancedStealthFighterModel = contentManager.Load<Model>(@"InstancedModels\stealth-fighter");
-            Enemies.Pincer.instancedPincerModel = contentManager.Load<Model>(@"InstancedModels\pincer");
-            Enemies.Glider.instancedGliderModel = contentManager.Load<Model>(@"InstancedModels\glider");
-            Enemies.Rider.instancedRiderModel = contentManager.Load<Model>(@"InstancedModels\rider");
+            Tank.instancedTankModel = contentManager.Load<Model>(@"InstancedModels\tank");
+            Satellite.instancedSatelliteModel = contentManager.Load<Model>(@"InstancedModels\satellite2");
+            Rusher.instancedRusherModel = contentManager.Load<Model>(@"InstancedModels\rusher");
+            Pulsar.instancedPulsarModel = contentManager.Load<Model>(@"sphere");
+            Strafer.instancedStraferModel = contentManager.Load<Model>(@"InstancedModels\strafer");
+            StealthFighter.instancedStealthFighterModel = contentManager.Load<Model>(@"InstancedModels\stealth-fighter");
+            Pincer.instancedPincerModel = contentManager.Load<Model>(@"InstancedModels\pincer");
+            Glider.instancedGliderModel = contentManager.Load<Model>(@"InstancedModels\glider");
+            Rider.instancedRiderModel = contentManager.Load<Model>(@"InstancedModels\rider");
 
         }
 

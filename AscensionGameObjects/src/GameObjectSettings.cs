@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
 
 namespace Ascension.GameObjects
 {
@@ -18,9 +20,9 @@ namespace Ascension.GameObjects
         public static void ReadFromFile()
         {
             List<ObjectInfo> counter = new List<ObjectInfo>();
-            using (StreamReader reader = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(loadPath)))
+            using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(loadPath)))
             {
-                var serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<ObjectInfo>));
+                var serializer = new XmlSerializer(typeof(List<ObjectInfo>));
                 counter.AddRange((List<ObjectInfo>)serializer.Deserialize(reader));
             }
 

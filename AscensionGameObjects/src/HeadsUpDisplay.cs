@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
+using GameLibrary.Options;
 using GameLibrary.Rumble;
 
 #endregion
@@ -221,7 +222,7 @@ namespace Ascension.GameObjects
             DrawHealthBar();
             DrawPointsRing();
             DrawCurrentWeapon();
-            if (GameObjectManager.Settings.GameType == GameLibrary.Options.OptionSettings.GameplayStyle.LevelSelect)
+            if (GameObjectManager.Settings.GameType == OptionSettings.GameplayStyle.LevelSelect)
             {
                 DrawScore();
             }

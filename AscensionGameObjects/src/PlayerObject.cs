@@ -406,7 +406,7 @@ namespace Ascension.GameObjects
             {
                 // Uses the sum of current and previous stick vectors to smooth the heading; +π/2
                 // aligns the model's forward with the stick direction.
-                orientation.Z = (float)System.Math.Atan2(CurrentState.ThumbSticks.Left.Y + PreviousState.ThumbSticks.Left.Y, CurrentState.ThumbSticks.Left.X + PreviousState.ThumbSticks.Left.X);
+                orientation.Z = (float)Math.Atan2(CurrentState.ThumbSticks.Left.Y + PreviousState.ThumbSticks.Left.Y, CurrentState.ThumbSticks.Left.X + PreviousState.ThumbSticks.Left.X);
                 orientation.Z += MathHelper.PiOver2;
             }
         }

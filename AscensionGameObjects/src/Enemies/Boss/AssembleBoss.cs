@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GameLibrary.Rumble;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -624,7 +625,7 @@ namespace Ascension.GameObjects.Enemies.Boss
 
                             GameObjectManager.PlayerShip.ModifyVitality(-collisionDamage);
                             bArmour.StruckThePlayer = true;
-                            GameObjectManager.TheRumbler.RequestRumble(GameLibrary.Rumble.RumbleHandler.RumbleIntensity.LIGHT, 250.0f);
+                            GameObjectManager.TheRumbler.RequestRumble(RumbleHandler.RumbleIntensity.LIGHT, 250.0f);
 
                         }
 

@@ -33,7 +33,7 @@ namespace Ascension.GameObjects.Enemies.Boss
         /// offset-and-distance constructor runs, or that constructor throws.
         /// </summary>
         static Boss parent;
-        static Microsoft.Xna.Framework.Graphics.Model armourModel;
+        static Model armourModel;
         internal static UpdateArmourRoutine UpdateThisArmourPiece;
 
         #endregion
@@ -92,7 +92,7 @@ namespace Ascension.GameObjects.Enemies.Boss
             distance = (int)Vector3.Distance(Vector3.Zero, location);
             // Here the offset is stored in radians, while the other constructor keeps it in
             // degrees, so Offset means different units depending on which constructor was used.
-            offset = (float)System.Math.Atan2(0 + location.Y, 0 + location.X);
+            offset = (float)Math.Atan2(0 + location.Y, 0 + location.X);
             float finalOffset = MathHelper.ToDegrees(offset);
         }
 
