@@ -151,10 +151,8 @@ namespace Ascension.GameObjects
         /// </summary>
         public static Vector3 GetPointInObject(Vector3 location, float radius)
         {
-            Vector3 result;
-            result = Vector3.Zero;
-            int offsetRadius;
-            offsetRadius = (int)radius;
+            Vector3 result = Vector3.Zero;
+            int offsetRadius = (int)radius;
             result.X = theRandom.Next(-offsetRadius, offsetRadius);
             result.X += location.X;
             result.Y = theRandom.Next(-offsetRadius, offsetRadius);
@@ -237,8 +235,7 @@ namespace Ascension.GameObjects
         /// </summary>
         internal static float GetAngleFacingPlayer(Vector3 vector3)
         {
-            float result;
-            result = (float)Math.Atan2(
+            float result = (float)Math.Atan2(
                 vector3.Y - GameObjectManager.PlayerShip.Location.Y,
                 vector3.X - GameObjectManager.PlayerShip.Location.X);
             return result - WEST;
@@ -250,8 +247,7 @@ namespace Ascension.GameObjects
         /// </summary>
         internal static Matrix[] FetchTransforms()
         {
-            Matrix[] result;
-            result = new Matrix[BasicEnemyProjectile.theseBasicEnemyProjectiles.Count];
+            Matrix[] result = new Matrix[BasicEnemyProjectile.theseBasicEnemyProjectiles.Count];
             for (int i = 0; i < theseBasicEnemyProjectiles.Count; i++)
             {
                 result[i] = theseBasicEnemyProjectiles[i].world;
@@ -262,10 +258,8 @@ namespace Ascension.GameObjects
 
         internal static void AddEightWayOmniShot(Vector3 location)
         {
-            Vector3 spawnLoc;
-            spawnLoc = location;
-            List<float> result;
-            result = new List<float>();
+            Vector3 spawnLoc = location;
+            List<float> result = new List<float>();
             result.Add(NORTH);
             result.Add(NORTHEAST);
             result.Add(EAST);

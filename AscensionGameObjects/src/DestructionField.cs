@@ -59,9 +59,7 @@ namespace Ascension.GameObjects
         {
             get
             {
-                float tempTime = 0;
-                tempTime = time / MAX_DURATION;
-                return tempTime;
+                return time / MAX_DURATION;
             }
         }
 

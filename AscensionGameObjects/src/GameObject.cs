@@ -174,10 +174,8 @@ namespace Ascension.GameObjects
         // Behind the scenes helper methods.
         public static Vector3 ConvertWorldToScreen(Vector3 input)
         {
-            Vector3 output = Vector3.Zero;
-
             // The world matrix is identity, so the input must already be in world coordinates.
-            output = GameObjectManager.theGame
+            Vector3 output = GameObjectManager.theGame
                 .GraphicsDevice.Viewport.Project(
                 input, 
                 GameObjectManager.camera.Projection,
@@ -188,9 +186,7 @@ namespace Ascension.GameObjects
 
         public static Vector3 ConvertScreenToWorld(Vector3 input)
         {
-            Vector3 screenCoords = Vector3.Zero;
-
-            screenCoords = GameObjectManager.theGame
+            Vector3 screenCoords = GameObjectManager.theGame
                 .GraphicsDevice.Viewport.Unproject(
                 input,
                 GameObjectManager.camera.Projection,

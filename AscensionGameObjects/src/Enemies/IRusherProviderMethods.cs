@@ -6,8 +6,7 @@ namespace Ascension.GameObjects.Enemies
     {
         public static void ReleaseRushers(IRusherProvider parent)
         {
-            int numRushers;
-            numRushers= parent.RusherCapacity;
+            int numRushers = parent.RusherCapacity;
 
             int dist = parent.Distance;
             // Float division spaces the rushers evenly: 7 rushers gives 51.43 degrees; with zero

@@ -51,9 +51,7 @@ namespace Ascension.GameObjects.Enemies.Boss
             this.currentBoss = null;
 
             /* Settings for bosses. */
-            EnemyObject.EnemyParameters boss;
-
-            boss = new EnemyObject.EnemyParameters();
+            EnemyObject.EnemyParameters boss = new EnemyObject.EnemyParameters();
             boss.EnemyType = ObjectType.BOSS;
             boss.XPos = 0;
 
@@ -87,9 +85,7 @@ namespace Ascension.GameObjects.Enemies.Boss
         private void SetBoss()
         {
             /* Settings for bosses. */
-            EnemyObject.EnemyParameters boss;
-
-            boss = new EnemyObject.EnemyParameters();
+            EnemyObject.EnemyParameters boss = new EnemyObject.EnemyParameters();
             boss.EnemyType = ObjectType.BOSS;
 
             switch (bossToCreate)
