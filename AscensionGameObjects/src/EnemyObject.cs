@@ -211,7 +211,7 @@ namespace Ascension.GameObjects
                     this.shieldIsActive = true;
                     // Each laser hit restarts the shield flash timer.
                     this.shieldDelay = 0;
-                    this.vitality -= (laser).CollisionDamage;
+                    this.vitality -= laser.CollisionDamage;
 
                     // The laser is used up on its first hit.
                     laser.IsBeingUsed = false;

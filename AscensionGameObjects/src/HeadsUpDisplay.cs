@@ -114,7 +114,7 @@ namespace Ascension.GameObjects
             // 0.5 with 10 vitality gives 20 px per pellet, and each pellet is drawn 13 px wide,
             // leaving a gap. A TotalVitality of zero throws here.
             SPACE_PER_PELLET = (int)((pointGauge.Width * scale) / playerObject.TotalVitality);
-            HEALTH_WIDTH = (int)((SPACE_PER_PELLET * 2)/3);
+            HEALTH_WIDTH = (SPACE_PER_PELLET * 2)/3;
             HEALTH_HEIGHT = (int)((pointGauge.Height * scale) / 4f);
             // Taken from Vitality at construction, not TotalVitality, so the low-health threshold
             // depends on health when the HUD is built. With 12 vitality it is 3.

@@ -216,7 +216,7 @@ namespace Ascension.GameObjects
         {
             // Diagonal of a square with side laserWidth/2, i.e. (w/2)·√2; e.g. 160 gives about
             // 113.
-            double radius = (double)(laserWidth / 2);
+            double radius = laserWidth / 2;
             return (float)Math.Sqrt(Math.Pow(radius, 2d) * 2d);
         }
 

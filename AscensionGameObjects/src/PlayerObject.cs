@@ -101,7 +101,7 @@ namespace Ascension.GameObjects
                 // AwardPoints and may exceed shots fired.
                 if (totalShotsFired != 0)
                     accuracy = totalLandedShots / (totalShotsFired * 1f);
-                return (float)accuracy;
+                return accuracy;
             }
         }
 
@@ -440,7 +440,7 @@ namespace Ascension.GameObjects
                 if (Math.Abs(adjustmentValue) > vitality)
                     vitality = 0;
                 else
-                    vitality -= (int)Math.Abs(adjustmentValue);
+                    vitality -= Math.Abs(adjustmentValue);
             }
 
             else

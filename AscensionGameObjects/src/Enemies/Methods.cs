@@ -12,7 +12,7 @@ namespace Ascension.GameObjects.Enemies
         {
             foreach (var satellite in MySatellites)
             {
-                ExplosionHandler.CreateNewExplosion((GameObject)satellite);
+                ExplosionHandler.CreateNewExplosion(satellite);
                 satellite.IsBeingUsed = false;
             }
             MySatellites.Clear();
