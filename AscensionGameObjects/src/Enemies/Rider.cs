@@ -38,7 +38,7 @@ namespace Ascension.GameObjects.Enemies
             {
                 shotInterval = 0;
                 // The angle is 3π/2 radians.
-                BasicEnemyProjectile.AddNew(this, 4.712389f);
+                BasicEnemyProjectile.AddNew(this, BasicEnemyProjectile.SOUTH);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Ascension.GameObjects.Enemies
             if (shotInterval > shotClock)
             {
                 shotInterval = 0;
-                BasicEnemyProjectile.AddNew(this, 4.712389f);
+                BasicEnemyProjectile.AddNew(this, BasicEnemyProjectile.SOUTH);
             }
         }
 

@@ -130,8 +130,8 @@ namespace Ascension.GameObjects.Enemies
             ticker += gameTime.ElapsedGameTime.Milliseconds;
             if (ticker >= shotClock)
             {                
-                // Fires in a fixed direction regardless of movement (4.712389 is 3π/2 radians).
-                BasicEnemyProjectile.AddNew(this, 4.712389f);           
+                // Fires in a fixed direction regardless of movement (SOUTH is 3π/2 radians).
+                BasicEnemyProjectile.AddNew(this, BasicEnemyProjectile.SOUTH);           
                 ticker = 0;
             }
         }

@@ -102,7 +102,7 @@ namespace Ascension.GameObjects.Enemies.Boss
 
             for (int i = 0; i < ArmourPieces.Count; i++)
             {
-                ArmourPieces[i].ScaleFactor = 3;
+                ArmourPieces[i].ScaleFactor = BASE_ARMOUR_SIZE;
             }
 
             initialRadius = BossArmour.ArmourModel.Meshes[0].BoundingSphere.Radius * ArmourPieces[0].ScaleFactor * 1.33f;
