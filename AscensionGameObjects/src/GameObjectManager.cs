@@ -254,7 +254,7 @@ namespace Ascension.GameObjects
                     Pincer.HandleDrawableParameter(objectToUpdate);
                     break;
                 case ObjectType.STEALTH_FIGHTER:
-                    StealthFighter.theParam(objectToUpdate);
+                    StealthFighter.processDrawable(objectToUpdate);
                     break;
                 case ObjectType.RUSHER:
                     Rusher.HandleDrawableParameter(objectToUpdate);

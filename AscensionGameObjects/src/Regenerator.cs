@@ -15,7 +15,7 @@ namespace Ascension.GameObjects
         /// that is restored.
         /// </summary>
         static Vector3 initialParentSpeed = Vector3.Zero;
-        static Vector3 initialParentreticleSpeed = Vector3.Zero;
+        static Vector3 initialParentReticleSpeed = Vector3.Zero;
         PlayerObject parent;
 
         int regenCap;
@@ -55,7 +55,7 @@ namespace Ascension.GameObjects
             regenDelay = DURATION / amountToRegen;
 
             initialParentSpeed = parent.Speed;
-            initialParentreticleSpeed = parent.Target.Speed;
+            initialParentReticleSpeed = parent.Target.Speed;
             parent.Speed *= regenSpeedScaler;
         }
 

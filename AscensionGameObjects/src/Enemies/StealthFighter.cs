@@ -16,7 +16,7 @@ namespace Ascension.GameObjects.Enemies
         /// Set by each constructor from the current difficulty, so the most recently built fighter
         /// decides how every fighter is queued for drawing.
         /// </summary>
-        internal static ProcessDrawable theParam;
+        internal static ProcessDrawable processDrawable;
         internal static Model instancedStealthFighterModel;
         internal override Toughness Tier
         {
@@ -50,9 +50,9 @@ namespace Ascension.GameObjects.Enemies
             // The delegate is static, so building a fighter after the difficulty changes switches
             // the draw filter for every existing fighter too.
             if (GameObjectManager.isHardMode)
-                theParam = HardHandleDrawableParameter;
+                processDrawable = HardHandleDrawableParameter;
             else
-                theParam = EasyHandleDrawableParameter;
+                processDrawable = EasyHandleDrawableParameter;
             // Picks the first destination and the per-frame velocity from the spawn location.
             AdjustMe();
         }
@@ -176,7 +176,7 @@ namespace Ascension.GameObjects.Enemies
         {
             // Dispatches to whichever filter the latest constructor chose; it is null until a
             // fighter has been constructed.
-            theParam(myObject);
+            processDrawable(myObject);
         }
 
         internal static void ResetDrawableParameters()
