@@ -233,11 +233,11 @@ namespace Ascension.GameObjects
         /// around. Example: player directly east gives atan2(0, -d) = pi, so the result is 0, i.e.
         /// EAST.
         /// </summary>
-        internal static float GetAngleFacingPlayer(Vector3 vector3)
+        internal static float GetAngleFacingPlayer(Vector3 location)
         {
             float result = (float)Math.Atan2(
-                vector3.Y - GameObjectManager.PlayerShip.Location.Y,
-                vector3.X - GameObjectManager.PlayerShip.Location.X);
+                location.Y - GameObjectManager.PlayerShip.Location.Y,
+                location.X - GameObjectManager.PlayerShip.Location.X);
             return result - WEST;
         }
 

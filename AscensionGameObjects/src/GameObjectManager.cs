@@ -109,9 +109,9 @@ namespace Ascension.GameObjects
             // Enemy models load before projectile, laser and player content.
             LoadEnemies(graphics);
 
-            SpriteBatch abc = new SpriteBatch(graphicsDevice);
-            BasicEnemyProjectile.LoadContent(abc, contentManager);
-            PlayerLaser.LoadContent(abc, contentManager.Load<Texture2D>("player_bullet"));
+            SpriteBatch projectileBatch = new SpriteBatch(graphicsDevice);
+            BasicEnemyProjectile.LoadContent(projectileBatch, contentManager);
+            PlayerLaser.LoadContent(projectileBatch, contentManager.Load<Texture2D>("player_bullet"));
             PlayerLaser.laserBeam = contentManager.Load<Texture2D>("player_bullet");
             PlayerObject.LoadModels(contentManager.Load<Model>(@"PlayerModels\player"), contentManager.Load<Model>(@"PlayerModels\turret"));
             shieldImage = contentManager.Load<Texture2D>("damaged");

@@ -105,11 +105,11 @@ namespace Ascension.GameObjects
             // the scaled gauge. For example, a 200 px tall gauge at scale 0.5 gives a 75 px
             // square.
             float specialIconRegionSize = pointGauge.Height * scale * .75f;
-            int useThis = (int)specialIconRegionSize;
+            int iconSize = (int)specialIconRegionSize;
             SPECIAL_ICON_LOCATION = new Rectangle(
                 (int)(hudLocation.X + (pointGauge.Width / 2 * scale - specialIconRegionSize / 2f)),
                 (int)(hudLocation.Y + (pointGauge.Height / 2 * scale - specialIconRegionSize / 2f)),
-                useThis, useThis);
+                iconSize, iconSize);
             // Spreads TotalVitality pellets across the scaled gauge width. A 400 px gauge at scale
             // 0.5 with 10 vitality gives 20 px per pellet, and each pellet is drawn 13 px wide,
             // leaving a gap. A TotalVitality of zero throws here.

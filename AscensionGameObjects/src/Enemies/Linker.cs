@@ -249,14 +249,14 @@ namespace Ascension.GameObjects.Enemies
         {
             // Origin at the left middle of the texture, so each link rotates about the enemy
             // centre and stretches toward the satellite.
-            Vector2 derp = new Vector2(0, link.Height / 2);
+            Vector2 origin = new Vector2(0, link.Height / 2);
             spriteBatch.Begin(); 
             foreach (LinkParameters parameters in linksToDraw)
             {
                 Rectangle myRect =
                                 new Rectangle((int)parameters.XPos, (int)parameters.YPos, linkWidth, linkHeight);
                 spriteBatch.Draw(link, myRect, null,
-                    Color.White, parameters.Angle, derp, SpriteEffects.None, 0);
+                    Color.White, parameters.Angle, origin, SpriteEffects.None, 0);
             }
             spriteBatch.End();
             linksToDraw.Clear();

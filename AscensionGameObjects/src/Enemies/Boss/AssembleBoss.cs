@@ -160,9 +160,9 @@ namespace Ascension.GameObjects.Enemies.Boss
                 {
                     // Tiles are spaced one bounding-sphere diameter apart. With a radius of 20,
                     // the offsets are -80, -40, 0, 40 and 80.
-                    BossArmour p = new BossArmour((i * boundingSphere.Radius * 2), (j * boundingSphere.Radius * 2));
-                    p.ScaleFactor *= 2;
-                    ArmourPieces.Add(p);
+                    BossArmour piece = new BossArmour((i * boundingSphere.Radius * 2), (j * boundingSphere.Radius * 2));
+                    piece.ScaleFactor *= 2;
+                    ArmourPieces.Add(piece);
                 }
                 List<BossArmour> currentPieces = new List<BossArmour>(ArmourPieces);
                 armourStructure.Add(currentPieces);
@@ -681,24 +681,24 @@ namespace Ascension.GameObjects.Enemies.Boss
                 return null;
             }
 
-            int a = 0, b = 0;
+            int row = 0, column = 0;
 
             do
             {
-                a = theRandom.Next(BOSS_ROWS);
-                b = theRandom.Next(BOSS_COLUMNS);
-                move = armourStructure[a][b];
+                row = theRandom.Next(BOSS_ROWS);
+                column = theRandom.Next(BOSS_COLUMNS);
+                move = armourStructure[row][column];
 
                 // These centre the indices to the range -2 to 2, so the core slot becomes (0, 0).
-                a -= BOSS_ROWS / 2;
-                b -= BOSS_COLUMNS / 2;
+                row -= BOSS_ROWS / 2;
+                column -= BOSS_COLUMNS / 2;
 
                 // The core can be picked only once per cycle. Choosing it marks its slot complete,
                 // so later retries that land there go on looping.
-                if (a == 0 && b == 0 && coreMoved == false)
+                if (row == 0 && column == 0 && coreMoved == false)
                 {
                     isCore = true;
-                    armourStructure[a + (BOSS_ROWS / 2)][b + (BOSS_COLUMNS / 2)].MovementCycleComplete = true;
+                    armourStructure[row + (BOSS_ROWS / 2)][column + (BOSS_COLUMNS / 2)].MovementCycleComplete = true;
                     break;
                 }
             } while (move.MovementCycleComplete);
@@ -710,11 +710,11 @@ namespace Ascension.GameObjects.Enemies.Boss
             {
                 nexttarget = theRandom.Next(targets.Count);
             }
-            move.Destination = new Vector3(targets[nexttarget].X + (a * boundingSphere.Radius * 2),
-                                                targets[nexttarget].Y + (b * boundingSphere.Radius * 2), 0);
+            move.Destination = new Vector3(targets[nexttarget].X + (row * boundingSphere.Radius * 2),
+                                                targets[nexttarget].Y + (column * boundingSphere.Radius * 2), 0);
 
-            icoord = a;
-            jcoord = b;
+            icoord = row;
+            jcoord = column;
             move.trajectory = Vector3.Subtract(move.Destination, move.Location);
             move.trajectory.Normalize();
             move.Speed = Vector3.Multiply(move.trajectory, scatterSpeed);

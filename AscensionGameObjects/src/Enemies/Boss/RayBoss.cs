@@ -94,10 +94,10 @@ namespace Ascension.GameObjects.Enemies.Boss
             BossArmour.Parent = this;
             BossArmour.UpdateThisArmourPiece = UpdateArmourState;
 
-            int armourIndex = 0;
+            int initialDistance = 0;
             for (int i = 0; i < TOTAL_ARMOUR_PIECES; i++)
             {
-                ArmourPieces.Add(new BossArmour(INITIAL_ARMOUR_OFFSET + 90 * (i - 1) + MAX_ARMOUR_GAP * (i - 1), armourIndex));
+                ArmourPieces.Add(new BossArmour(INITIAL_ARMOUR_OFFSET + 90 * (i - 1) + MAX_ARMOUR_GAP * (i - 1), initialDistance));
             }
 
             for (int i = 0; i < ArmourPieces.Count; i++)
@@ -313,27 +313,27 @@ namespace Ascension.GameObjects.Enemies.Boss
             // The box side is 1.2 times initialRadius and sits in the quadrant facing away from
             // the current corner. The index-to-quadrant mapping must match the order of targets
             // set in the static constructor.
-            float fourTimesPCDistance = initialRadius * 1.2f;
+            float boxSide = initialRadius * 1.2f;
 
             if (currentTargetIndex == 0)
             {
-                negativeSpace = new BoundingBox(new Vector3(location.X, location.Y - fourTimesPCDistance, 0),
-                    new Vector3(location.X + fourTimesPCDistance, location.Y, 0));
+                negativeSpace = new BoundingBox(new Vector3(location.X, location.Y - boxSide, 0),
+                    new Vector3(location.X + boxSide, location.Y, 0));
             }
             else if (currentTargetIndex == 1)
             {
-                negativeSpace = new BoundingBox(location, new Vector3(location.X + fourTimesPCDistance,
-                    location.Y + fourTimesPCDistance, 0));
+                negativeSpace = new BoundingBox(location, new Vector3(location.X + boxSide,
+                    location.Y + boxSide, 0));
             }
             else if (currentTargetIndex == 2)
             {
-                negativeSpace = new BoundingBox(new Vector3(location.X - fourTimesPCDistance, location.Y, 0),
-                    new Vector3(location.X, location.Y + fourTimesPCDistance, 0));
+                negativeSpace = new BoundingBox(new Vector3(location.X - boxSide, location.Y, 0),
+                    new Vector3(location.X, location.Y + boxSide, 0));
             }
             else if (currentTargetIndex == 3)
             {
-                negativeSpace = new BoundingBox(new Vector3(location.X - fourTimesPCDistance,
-                    location.Y - fourTimesPCDistance, 0), location);
+                negativeSpace = new BoundingBox(new Vector3(location.X - boxSide,
+                    location.Y - boxSide, 0), location);
             }
         }
 
