@@ -258,7 +258,6 @@ namespace Ascension.GameObjects
 
         internal static void AddEightWayOmniShot(Vector3 location)
         {
-            Vector3 spawnLoc = location;
             List<float> result = new List<float>();
             result.Add(NORTH);
             result.Add(NORTHEAST);
@@ -269,7 +268,7 @@ namespace Ascension.GameObjects
             result.Add(WEST);
             result.Add(NORTHWEST);
 
-            AddNewBatch(spawnLoc, result);
+            AddNewBatch(location, result);
         }
     }
 }

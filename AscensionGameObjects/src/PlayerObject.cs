@@ -119,7 +119,7 @@ namespace Ascension.GameObjects
         public PlayerObject(PlayerIndex activePlayer) :
             base(GameObjectSettings.ObjectParameters[ObjectType.PLAYER])
         {
-            firingEnergy = maxWeaponEnergy * 0.75f; ;
+            firingEnergy = maxWeaponEnergy * 0.75f;
             player = activePlayer;
             turret = new Turret(this);
             
@@ -173,7 +173,6 @@ namespace Ascension.GameObjects
             if (specialActive)
             {
                 specialWeapon.Update(gameTime);
-                float specialProgress = specialWeapon.PercentageComplete;
             }
             hud.Update(gameTime);
 

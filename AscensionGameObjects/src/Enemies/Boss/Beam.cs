@@ -113,11 +113,8 @@ namespace Ascension.GameObjects.Enemies.Boss
                 endWall = (Wall)theRandom.Next(WALLCOUNT);
             }
 
-            Vector3 start = GetRandomPositionOnWall(startWall);
-            Vector3 stop = GetRandomPositionOnWall(endWall);
-            
-            startingPoint = start;
-            stoppingPoint = stop;
+            startingPoint = GetRandomPositionOnWall(startWall);
+            stoppingPoint = GetRandomPositionOnWall(endWall);
 
             SetParams(startingPoint, stoppingPoint);
             beamState = BeamState.INITIAL;

@@ -93,7 +93,6 @@ namespace Ascension.GameObjects.Enemies.Boss
             // Here the offset is stored in radians, while the other constructor keeps it in
             // degrees, so Offset means different units depending on which constructor was used.
             offset = (float)Math.Atan2(0 + location.Y, 0 + location.X);
-            float finalOffset = MathHelper.ToDegrees(offset);
         }
 
         /// <summary>
