@@ -207,15 +207,13 @@ namespace Ascension.GameObjects.Enemies.Boss
                     byte calculatedColor = (byte)(percent * 255);
                     normalRed.B = calculatedColor;
 
-                    Rectangle render_target;
-
                     Viewport viewPort = GameObjectManager.graphicsDevice.Viewport;
                     Rectangle viewRec = viewPort.TitleSafeArea;
 
                     // The bar is centred on TotalVitality rather than current vitality, so it
                     // shrinks from the right; for example a total of 10 starts 75 pixels left of
                     // centre.
-                    render_target = new Rectangle(
+                    Rectangle renderTarget = new Rectangle(
                         viewRec.Center.X - ( (currentBoss.TotalVitality / 2) * BOSS_HEALTH_WIDTH) + i * BOSS_HEALTH_WIDTH,
                         GameObjectManager.graphicsDevice.Viewport.TitleSafeArea.Top,
                         BOSS_HEALTH_WIDTH,
@@ -223,7 +221,7 @@ namespace Ascension.GameObjects.Enemies.Boss
 
                     GameObjectManager.spriteBatch.Draw(
                         bossHealth,
-                        render_target,
+                        renderTarget,
                         normalRed);
                 }
                 GameObjectManager.spriteBatch.End();
