@@ -19,14 +19,14 @@ namespace Ascension.GameObjects
 
         public static void ReadFromFile()
         {
-            List<ObjectInfo> counter = new List<ObjectInfo>();
+            List<ObjectInfo> loadedInfo = new List<ObjectInfo>();
             using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(loadPath)))
             {
                 var serializer = new XmlSerializer(typeof(List<ObjectInfo>));
-                counter.AddRange((List<ObjectInfo>)serializer.Deserialize(reader));
+                loadedInfo.AddRange((List<ObjectInfo>)serializer.Deserialize(reader));
             }
 
-            foreach (ObjectInfo parameters in counter)
+            foreach (ObjectInfo parameters in loadedInfo)
             {
                 // Dictionary.Add throws if the file lists an object type twice, or if this method
                 // runs a second time in one process.
