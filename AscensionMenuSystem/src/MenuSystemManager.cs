@@ -251,7 +251,7 @@ namespace Ascension.MenuSystem
                     screensToUpdate.Add(screen);
                 }
 
-                ((GameObject)myreticle).Update(gameTime);
+                myreticle.Update(gameTime);
 
                 // The reticle moves with the active player's gamepad, but not while the intro is
                 // the top screen.
@@ -336,7 +336,7 @@ namespace Ascension.MenuSystem
                 // Projects the reticle's world location through the game camera, then offsets by
                 // half the image to centre it. A 64x64 image projected to (640, 360) is drawn at
                 // (608, 328). GameObjectManager.Camera must be set.
-                Vector3 temp = this.GraphicsDevice.Viewport.Project(((GameObject)myreticle).Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
+                Vector3 temp = this.GraphicsDevice.Viewport.Project(myreticle.Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
                 Vector2 reticlePosition = new Vector2(temp.X - Reticle.ReticleImage.Width / 2,
                    temp.Y - Reticle.ReticleImage.Height / 2);
                 spriteBatch.Draw(Reticle.ReticleImage, reticlePosition, Color.White);

@@ -74,9 +74,8 @@ namespace Ascension.MenuSystem
         /// </summary>
         public override void LoadContent()
         {
-            // ScreenManager must be a MenuSystemManager. Otherwise the as-cast yields null and
-            // this line throws.
-            var content = (this.ScreenManager as MenuSystemManager).Game.Content;
+            // ScreenManager must be set by now. Otherwise this line throws.
+            var content = this.ScreenManager.Game.Content;
 
             gradientTexture = content.Load<Texture2D>("MenuSystem\\gradient");
         }
