@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Ascension.MenuSystem.Languages;
+using GameLibrary.Audio;
 
 namespace Ascension.MenuSystem
 {
@@ -46,7 +48,7 @@ namespace Ascension.MenuSystem
         {
             // Runs before any derived constructor builds its entries, so Lang strings read there
             // use the system culture.
-            Lang.Culture = System.Globalization.CultureInfo.CurrentCulture;
+            Lang.Culture = CultureInfo.CurrentCulture;
 
 
             this.menuTitle = menuTitle;
@@ -132,7 +134,7 @@ namespace Ascension.MenuSystem
             {
                 // The confirm sound plays before the handler runs, since the handler may push or
                 // remove screens.
-                ScreenManager.theAudioEngine.PlaySFX(GameLibrary.Audio.AudioEngine.SFX.Menu_Confirm, ScreenManager.options.SFXVolume);
+                ScreenManager.theAudioEngine.PlaySFX(AudioEngine.SFX.Menu_Confirm, ScreenManager.options.SFXVolume);
                 OnSelectEntry(selectedEntry, playerIndex);
             }
             else if (input.IsMenuCancel(ControllingPlayer, out playerIndex))

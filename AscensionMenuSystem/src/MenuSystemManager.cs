@@ -47,7 +47,7 @@ namespace Ascension.MenuSystem
 
         internal ContentManager content;
 
-        internal GameLibrary.Audio.AudioEngine theAudioEngine;
+        internal AudioEngine theAudioEngine;
 
         internal OptionSettings options;
         

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using GameLibrary.Audio;
+using GameLibrary.Options;
 using Ascension.MenuSystem.Languages;
 using Ascension.MenuSystem.Screens;
 using Microsoft.Xna.Framework.Input;
@@ -39,11 +40,11 @@ namespace Ascension.MenuSystem.Screens
         Texture2D yButton, xButton;
         bool repeat, isPlaying, isPaused, isToggled;
 
-        private GameLibrary.Options.OptionSettings.Volume storedVolume;
+        private OptionSettings.Volume storedVolume;
         /// <summary>
         /// Static, so the volume picked here carries over to the next time this screen is created.
         /// </summary>
-        static GameLibrary.Options.OptionSettings.Volume currentBGMvolume = GameLibrary.Options.OptionSettings.Volume.LOW;
+        static OptionSettings.Volume currentBGMvolume = OptionSettings.Volume.LOW;
 
         /// <summary>
         /// Indexed by the Volume value cast to int. It needs one entry for each value 0 to 3, in
@@ -128,7 +129,7 @@ namespace Ascension.MenuSystem.Screens
             {
                 currentBGMvolume = 0;
             }
-            while (currentBGMvolume == GameLibrary.Options.OptionSettings.Volume.OFF) currentBGMvolume++;
+            while (currentBGMvolume == OptionSettings.Volume.OFF) currentBGMvolume++;
             ScreenManager.theAudioEngine.SetMusicVolume(currentBGMvolume);
             // This overwrites the options value only while the screen is open. OnCancel puts back
             // the value saved in Initialize.
