@@ -1,5 +1,4 @@
 using Ascension.MenuSystem.Languages;
-using ScreenManager = Ascension.MenuSystem.MenuSystemManager;
 using GameLibrary.Audio;
 using GameLibrary.Options;
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Ascension.MenuSystem.Languages;
-using Ascension.MenuSystem;
 using Ascension.MenuSystem.Screens;
 using GameLibrary.Options;
 

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using GameLibrary.Audio;
 using GameLibrary.Options;
 using Ascension.MenuSystem.Languages;
-using Ascension.MenuSystem.Screens;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
