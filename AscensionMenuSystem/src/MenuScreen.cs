@@ -68,10 +68,9 @@ namespace Ascension.MenuSystem
         protected float FetchLongest()
         {
             float size = 0.0f;
-            float current;
             foreach (MenuEntry entry in menuEntries)
             {
-                current = ScreenManager.SelectFont.MeasureString(entry.Text).X;
+                float current = ScreenManager.SelectFont.MeasureString(entry.Text).X;
 
                 if (size < current)
                 {

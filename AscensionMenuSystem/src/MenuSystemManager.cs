@@ -268,7 +268,6 @@ namespace Ascension.MenuSystem
             // While the game window is inactive, no screen receives input.
             bool otherScreenHasFocus = !Game.IsActive;
             bool coveredByOtherScreen = false;
-            GameScreen screen2;
 
             // The walk goes from top to bottom. Only the first screen that is active or
             // transitioning on gets input. The first non-popup such screen marks every screen
@@ -276,22 +275,22 @@ namespace Ascension.MenuSystem
             while (screensToUpdate.Count > 0)
             {
                 // Pop the top screen from the back of the list
-                screen2 = screensToUpdate[screensToUpdate.Count - 1];
+                GameScreen topScreen = screensToUpdate[screensToUpdate.Count - 1];
                 screensToUpdate.RemoveAt(screensToUpdate.Count - 1);
 
-                screen2.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+                topScreen.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
                 // Screens that are transitioning off or hidden neither take input nor cover the
                 // ones beneath.
-                if ((screen2.ScreenState == ScreenState.TransitionOn || screen2.ScreenState == ScreenState.Active))
+                if ((topScreen.ScreenState == ScreenState.TransitionOn || topScreen.ScreenState == ScreenState.Active))
                 {
                     if (!otherScreenHasFocus)
                     {
-                        screen2.HandleInput(input);
+                        topScreen.HandleInput(input);
                         otherScreenHasFocus = true;
                     }
 
-                    if (!screen2.IsPopup)
+                    if (!topScreen.IsPopup)
                         coveredByOtherScreen = true;
                 }
             }
