@@ -42,14 +42,14 @@ namespace Ascension.MenuSystem
             if (content == null)
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
-            // Next(4) returns 0..3 for both picks, giving 16 names. For example g = 1 and r = 2
-            // load Textures\hot_nebula_2.
+            // Next(4) returns 0..3 for both picks, giving 16 names. For example kind = 1 and
+            // number = 2 load Textures\hot_nebula_2.
             Random random = new Random();
-            int g = random.Next(4);
-            int r = random.Next(4);
+            int kind = random.Next(4);
+            int number = random.Next(4);
             string theTexture = "";
 
-            switch (g)
+            switch (kind)
             {
                 case 0:
                     theTexture = "gray_matter_";
@@ -67,7 +67,7 @@ namespace Ascension.MenuSystem
                     break;
             }
 
-            theTexture = theTexture + r.ToString();
+            theTexture = theTexture + number.ToString();
             backgroundTexture = content.Load<Texture2D>(@"Textures\" + theTexture);
         }
 

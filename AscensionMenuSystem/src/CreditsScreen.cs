@@ -31,7 +31,7 @@ namespace Ascension.MenuSystem
         #endregion textures
 
         #region update
-        public override void Update(GameTime gameTime, bool otherProgramHasFocus, bool coveredByOtherScreen)
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             PlayerIndex playerIndex;
             if (ScreenManager.input.IsNewButtonPress(Buttons.B, ScreenManager.activePlayer, out playerIndex))

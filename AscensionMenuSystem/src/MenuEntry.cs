@@ -123,9 +123,9 @@ namespace Ascension.MenuSystem
             color = new Color(color.R, color.G, color.B, screen.TransitionAlpha);
 
             // Draw text, centered on the middle of each line.
-            MenuSystemManager ScreenManager = screen.ScreenManager;
-            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = isSelected ? ScreenManager.SelectFont : ScreenManager.Font;
+            MenuSystemManager screenManager = screen.ScreenManager;
+            SpriteBatch spriteBatch = screenManager.SpriteBatch;
+            SpriteFont font = isSelected ? screenManager.SelectFont : screenManager.Font;
 
             // Half the line spacing as origin makes the position the vertical centre of the line.
             Vector2 origin = new Vector2(0, font.LineSpacing / 2);

@@ -215,9 +215,9 @@ namespace Ascension.MenuSystem
         {
             // Menu music starts only when nothing is playing, the game is not paused, BGM volume
             // is not OFF and no AudioScreen is on the main stack.
-            bool promosPlaying = screens.Exists((screenToCheck) => screenToCheck is AudioScreen);
+            bool audioScreenOpen = screens.Exists((screenToCheck) => screenToCheck is AudioScreen);
 
-            if (!theAudioEngine.IsPlayingMusic && !IsPaused && options.BGMVolume != OptionSettings.Volume.OFF && !promosPlaying)
+            if (!theAudioEngine.IsPlayingMusic && !IsPaused && options.BGMVolume != OptionSettings.Volume.OFF && !audioScreenOpen)
                 theAudioEngine.PlaySong(AudioEngine.AudioTrack.MainMenu, options.BGMVolume, true);
 
             // The volume is reapplied every frame, so option changes take effect at once.
@@ -335,9 +335,9 @@ namespace Ascension.MenuSystem
                 // Projects the reticle's world location through the game camera, then offsets by
                 // half the image to centre it. A 64x64 image projected to (640, 360) is drawn at
                 // (608, 328). GameObjectManager.Camera must be set.
-                Vector3 temp = this.GraphicsDevice.Viewport.Project(myreticle.Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
-                Vector2 reticlePosition = new Vector2(temp.X - Reticle.ReticleImage.Width / 2,
-                   temp.Y - Reticle.ReticleImage.Height / 2);
+                Vector3 projected = this.GraphicsDevice.Viewport.Project(myreticle.Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
+                Vector2 reticlePosition = new Vector2(projected.X - Reticle.ReticleImage.Width / 2,
+                   projected.Y - Reticle.ReticleImage.Height / 2);
                 spriteBatch.Draw(Reticle.ReticleImage, reticlePosition, Color.White);
                 spriteBatch.End();
             }

@@ -330,13 +330,13 @@ namespace Ascension.MenuSystem.Screens
                 ScreenManager.Font.MeasureString(playText).Y / 2),
                 2.5f, SpriteEffects.None, 0.0f);
 
-            string s1 = ScreenManager.theAudioEngine.GetPlayPosition();
-            String s2 = ScreenManager.theAudioEngine.GetTrackLength(trackIndex);
-            string s3 = string.Format("{0} / {1}", s1, s2);
+            string playPosition = ScreenManager.theAudioEngine.GetPlayPosition();
+            string trackLength = ScreenManager.theAudioEngine.GetTrackLength(trackIndex);
+            string timeText = string.Format("{0} / {1}", playPosition, trackLength);
 
-            ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, s3,
+            ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, timeText,
                 new Vector2(ScreenManager.GraphicsDevice.Viewport.TitleSafeArea.Center.X + 15, yLabel.Center.Y), Color.White, 0, new Vector2(0,
-                ScreenManager.Font.MeasureString(s3).Y / 2),
+                ScreenManager.Font.MeasureString(timeText).Y / 2),
                 2.5f, SpriteEffects.None, 0.0f);
 
             ScreenManager.SpriteBatch.Draw(xButton, xLabel, Color.White);

@@ -72,10 +72,10 @@ namespace Ascension.MenuSystem.Screens
         public override void Draw(GameTime gameTime)
         {
             // The prompt is stretched to the title-safe area rather than the full viewport.
-            Rectangle m = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle safeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 
             ScreenManager.SpriteBatch.Begin();
-            ScreenManager.SpriteBatch.Draw(purchaseScreen, m, Color.White);
+            ScreenManager.SpriteBatch.Draw(purchaseScreen, safeArea, Color.White);
             ScreenManager.SpriteBatch.End();
         }
     }
