@@ -52,7 +52,7 @@ namespace Ascension.MenuSystem
         internal OptionSettings options;
         
         private SpriteBatch spriteBatch;
-        private SpriteFont font, selecFont;
+        private SpriteFont font, selectFont;
         private Texture2D blankTexture, gameLogo;
 
         internal Texture2D BlankOverlay
@@ -80,7 +80,7 @@ namespace Ascension.MenuSystem
             set;
         }
 
-        private Reticle myreticle;
+        private Reticle reticle;
 
         public static bool IsPaused
         {
@@ -116,7 +116,7 @@ namespace Ascension.MenuSystem
         }
         public SpriteFont SelectFont
         {
-            get { return selecFont; }
+            get { return selectFont; }
         }
 
         public Color MasterTransparency = new Color(0.0f, 0.0f, 0.0f, 0.25f);
@@ -149,7 +149,7 @@ namespace Ascension.MenuSystem
             ObjectInfo info = new ObjectInfo();
             info.objectType = ObjectType.RETICLE;
             info.speed = new Vector3(10.0f, 10.0f, 0.0f);
-            myreticle = new Reticle(info);
+            reticle = new Reticle(info);
         }
         #endregion
 
@@ -170,7 +170,7 @@ namespace Ascension.MenuSystem
             content = Game.Content;
             spriteBatch = new SpriteBatch(this.GraphicsDevice);
             font = content.Load<SpriteFont>("MenuSystem\\menufont");
-            selecFont = content.Load<SpriteFont>("MenuSystem\\SelecFont");
+            selectFont = content.Load<SpriteFont>("MenuSystem\\SelecFont");
 
             blankTexture = content.Load<Texture2D>("MenuSystem\\blank");
 
@@ -251,12 +251,12 @@ namespace Ascension.MenuSystem
                     screensToUpdate.Add(screen);
                 }
 
-                myreticle.Update(gameTime);
+                reticle.Update(gameTime);
 
                 // The reticle moves with the active player's gamepad, but not while the intro is
                 // the top screen.
                 if (screensToUpdate.Count > 0 && !(screensToUpdate[screensToUpdate.Count - 1] is IntroScreen))
-                    myreticle.UpdateInput(GamePad.GetState(activePlayer));
+                    reticle.UpdateInput(GamePad.GetState(activePlayer));
             }
 
             if (screensToUpdate.Count > 0)
@@ -335,7 +335,7 @@ namespace Ascension.MenuSystem
                 // Projects the reticle's world location through the game camera, then offsets by
                 // half the image to centre it. A 64x64 image projected to (640, 360) is drawn at
                 // (608, 328). GameObjectManager.Camera must be set.
-                Vector3 projected = this.GraphicsDevice.Viewport.Project(myreticle.Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
+                Vector3 projected = this.GraphicsDevice.Viewport.Project(reticle.Location, GameObjectManager.Camera.Projection, GameObjectManager.Camera.View, Matrix.Identity);
                 Vector2 reticlePosition = new Vector2(projected.X - Reticle.ReticleImage.Width / 2,
                    projected.Y - Reticle.ReticleImage.Height / 2);
                 spriteBatch.Draw(Reticle.ReticleImage, reticlePosition, Color.White);
