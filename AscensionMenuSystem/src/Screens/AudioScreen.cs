@@ -124,7 +124,7 @@ namespace Ascension.MenuSystem.Screens
         {
             // change BGM volume
             currentBGMvolume++;
-            if ((int)currentBGMvolume >= 4)
+            if ((int)currentBGMvolume >= volumes.Length)
             {
                 currentBGMvolume = 0;
             }
