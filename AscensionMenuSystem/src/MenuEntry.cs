@@ -13,7 +13,7 @@ namespace Ascension.MenuSystem
     /// </summary>
     internal class MenuEntry
     {
-        #region properies
+        #region properties
         /// <summary>
         /// Gets or sets the text of this menu entry.
         /// </summary>
@@ -43,7 +43,7 @@ namespace Ascension.MenuSystem
 
         #endregion
 
-        #region fileds
+        #region fields
         float selectionFade;
         string text;
         string tag;
