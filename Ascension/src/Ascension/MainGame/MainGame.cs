@@ -179,7 +179,7 @@ namespace Ascension.MainGame
         {
             base.UnloadContent();
         }
-        Microsoft.Xna.Framework.Input.GamePadState currentState, previousState;
+        GamePadState currentState, previousState;
         int timer;
         bool levelInProgress;
 
