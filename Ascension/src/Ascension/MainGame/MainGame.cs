@@ -745,10 +745,9 @@ namespace Ascension.MainGame
             float multFactor = 2.5f;
             var measYou = continueFont.MeasureString(YOU_WIN);
             var measWin = continueFont.MeasureString(congrats);
-            int topY;
             // The heading starts a third of the way down the title-safe height, for example 240
             // for a height of 720.
-            topY = (int)(GraphicsDevice.Viewport.TitleSafeArea.Height * .33f);
+            int topY = (int)(GraphicsDevice.Viewport.TitleSafeArea.Height * .33f);
             
             spriteBatchHandler.Begin();
 
