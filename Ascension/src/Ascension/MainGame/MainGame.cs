@@ -973,7 +973,7 @@ namespace Ascension.MainGame
 
             // Only status 3 sets up a new game. Any other value leaves state untouched, and the
             // method returns true either way.
-            if (gameStatus == 3)
+            if (gameStatus == (int)GameManager.GameManager.GameStatus.PREGAME)
             {
                 // Mode and game type are copied before levels reinitialize, since levels and music
                 // choice read them.
