@@ -829,17 +829,17 @@ namespace Ascension.MainGame
                     ShowButton(CONTINUE);
 
                     spriteBatchHandler.Begin();
-                    float cutdownFontSize = 5;
+                    float countdownFontSize = 5;
                     // The size is measured at scale 5, so the position centres the enlarged
                     // digits.
-                    sizeOfText = continueFont.MeasureString(continueTime.ToString()) * cutdownFontSize;
+                    sizeOfText = continueFont.MeasureString(continueTime.ToString()) * countdownFontSize;
                     spriteBatchHandler.DrawString(continueFont, continueTime.ToString(), new Vector2(
                         GraphicsDevice.Viewport.TitleSafeArea.Center.X - sizeOfText.X / 2,
                         GraphicsDevice.Viewport.TitleSafeArea.Center.Y - sizeOfText.Y / 2),
                         Color.White
                    , 0
                    , Vector2.Zero
-                   , cutdownFontSize
+                   , countdownFontSize
                    , SpriteEffects.None
                    , 0);
 
