@@ -16,7 +16,7 @@ namespace Ascension
         /// </summary>
         GraphicsDeviceManager graphics;
         GameManager.GameManager gameManager;
-        GamerServicesComponent component;
+        GamerServicesComponent gamerServicesComponent;
 
         const int WINDOW_WIDTH = 1280;
         const int WINDOW_HEIGHT = 720;
@@ -34,7 +34,7 @@ namespace Ascension
 
             // Gamer services must exist for sign-in and Guide calls. It is initialized and updated
             // by hand below rather than through Components.
-            component = new GamerServicesComponent(this);
+            gamerServicesComponent = new GamerServicesComponent(this);
             Exiting += new EventHandler<EventArgs>(AscensionGame_Exiting);
 
         }
@@ -53,7 +53,7 @@ namespace Ascension
         /// </summary>
         protected override void Initialize()
         {
-            component.Initialize();
+            gamerServicesComponent.Initialize();
             base.Initialize();
         }
         /// <summary>
@@ -82,7 +82,7 @@ namespace Ascension
             // The game manager updates before gamer services, so Guide state read this frame comes
             // from the previous update.
             gameManager.Update(gameTime);
-            component.Update(gameTime);
+            gamerServicesComponent.Update(gameTime);
         }
         /// <summary>
         /// This is called when the game should draw itself.
