@@ -971,7 +971,7 @@ namespace Ascension.MainGame
         public bool SetGameParameters(PlayerIndex playerIndex, int gameStatus)
         {
 
-            // Only status 3 sets up a new game. Any other value leaves state untouched, and the
+            // Only PREGAME (3) sets up a new game. Any other value leaves state untouched, and the
             // method returns true either way.
             if (gameStatus == (int)GameManager.GameManager.GameStatus.PREGAME)
             {
