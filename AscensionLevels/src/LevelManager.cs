@@ -253,11 +253,11 @@ namespace Ascension.Levels
             spriteBatch.Draw(Tutorial.buttonY, idealButtonY, Color.White);
 
             // Each label is vertically centred on its button using the measured text height.
-            float fontYDimension = Tutorial.tutFont.MeasureString("Next").Y;
-            spriteBatch.DrawString(Tutorial.tutFont, "Next", new Vector2(idealButtonA.Right + 20, idealButtonA.Center.Y - (int)(fontYDimension / 2)), Color.Green);
-            spriteBatch.DrawString(Tutorial.tutFont, "Back", new Vector2(idealButtonB.Right + 20, idealButtonB.Center.Y - (int)(fontYDimension / 2)), Color.Red);
-            spriteBatch.DrawString(Tutorial.tutFont, "Targets", new Vector2(idealButtonX.Right + 20, idealButtonX.Center.Y - (int)(fontYDimension / 2)), Color.Blue);
-            spriteBatch.DrawString(Tutorial.tutFont, "Exit", new Vector2(idealButtonY.Right + 20, idealButtonY.Center.Y - (int)(fontYDimension/2)), Color.Yellow);
+            float fontYDimension = Tutorial.tutFont.MeasureString(Tutorial.NEXT).Y;
+            spriteBatch.DrawString(Tutorial.tutFont, Tutorial.NEXT, new Vector2(idealButtonA.Right + 20, idealButtonA.Center.Y - (int)(fontYDimension / 2)), Color.Green);
+            spriteBatch.DrawString(Tutorial.tutFont, Tutorial.BACK, new Vector2(idealButtonB.Right + 20, idealButtonB.Center.Y - (int)(fontYDimension / 2)), Color.Red);
+            spriteBatch.DrawString(Tutorial.tutFont, Tutorial.TARGETS, new Vector2(idealButtonX.Right + 20, idealButtonX.Center.Y - (int)(fontYDimension / 2)), Color.Blue);
+            spriteBatch.DrawString(Tutorial.tutFont, Tutorial.EXIT, new Vector2(idealButtonY.Right + 20, idealButtonY.Center.Y - (int)(fontYDimension/2)), Color.Yellow);
 
             if (theTutorial.CurrentTutorial != string.Empty)
             {
