@@ -114,10 +114,9 @@ namespace Ascension.Levels
         }
         private void SetUpArray(int width)
         {
-            int drawWidth = width;
             // Divides by 7 to match TOTAL_COLUMNS. For example, at width 1400 the step is 200, so
             // the lanes run from -600 to 600 in steps of 200.
-            int increment = drawWidth / 7;
+            int increment = width / TOTAL_COLUMNS;
 
             xLocations[3] = 0;
 
