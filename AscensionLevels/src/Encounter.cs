@@ -45,31 +45,31 @@ namespace Ascension.Levels
             {
                 switch (g.EnemyType)
                 {
-                    case GameObjects.ObjectType.GLIDER:
+                    case ObjectType.GLIDER:
                         enemies.Add(new Glider(g));
                         break;
-                    case GameObjects.ObjectType.RIDER:
+                    case ObjectType.RIDER:
                         enemies.Add(new Rider(g));
                         break;
-                    case GameObjects.ObjectType.PINCER:
+                    case ObjectType.PINCER:
                         enemies.Add(new Pincer(g));
                         break;
-                    case GameObjects.ObjectType.STEALTH_FIGHTER:
+                    case ObjectType.STEALTH_FIGHTER:
                         enemies.Add(new StealthFighter(g));
                         break;
-                    case GameObjects.ObjectType.RUSHER:
+                    case ObjectType.RUSHER:
                         enemies.Add(new Rusher(g));
                         break;
-                    case GameObjects.ObjectType.STRAFER:
+                    case ObjectType.STRAFER:
                         enemies.Add(new Strafer(g));
                         break;
-                    case GameObjects.ObjectType.PULSAR:
+                    case ObjectType.PULSAR:
                         enemies.Add(new Pulsar(g));
                         break;
-                    case GameObjects.ObjectType.TANK:
+                    case ObjectType.TANK:
                         enemies.Add(new Tank(g));
                         break;
-                    case GameObjects.ObjectType.LINKER:
+                    case ObjectType.LINKER:
                         enemies.Add(new Linker(g));
                         break;
                     // Enemy types not listed here are skipped without error, so the wave can hold
