@@ -41,36 +41,36 @@ namespace Ascension.Levels
 
             // Every parameter set becomes a new enemy object, so building an Encounter twice gives
             // two independent waves.
-            foreach (EnemyObject.EnemyParameters g in newEncounter.Enemies)
+            foreach (EnemyObject.EnemyParameters enemyParameters in newEncounter.Enemies)
             {
-                switch (g.EnemyType)
+                switch (enemyParameters.EnemyType)
                 {
                     case ObjectType.GLIDER:
-                        enemies.Add(new Glider(g));
+                        enemies.Add(new Glider(enemyParameters));
                         break;
                     case ObjectType.RIDER:
-                        enemies.Add(new Rider(g));
+                        enemies.Add(new Rider(enemyParameters));
                         break;
                     case ObjectType.PINCER:
-                        enemies.Add(new Pincer(g));
+                        enemies.Add(new Pincer(enemyParameters));
                         break;
                     case ObjectType.STEALTH_FIGHTER:
-                        enemies.Add(new StealthFighter(g));
+                        enemies.Add(new StealthFighter(enemyParameters));
                         break;
                     case ObjectType.RUSHER:
-                        enemies.Add(new Rusher(g));
+                        enemies.Add(new Rusher(enemyParameters));
                         break;
                     case ObjectType.STRAFER:
-                        enemies.Add(new Strafer(g));
+                        enemies.Add(new Strafer(enemyParameters));
                         break;
                     case ObjectType.PULSAR:
-                        enemies.Add(new Pulsar(g));
+                        enemies.Add(new Pulsar(enemyParameters));
                         break;
                     case ObjectType.TANK:
-                        enemies.Add(new Tank(g));
+                        enemies.Add(new Tank(enemyParameters));
                         break;
                     case ObjectType.LINKER:
-                        enemies.Add(new Linker(g));
+                        enemies.Add(new Linker(enemyParameters));
                         break;
                     // Enemy types not listed here are skipped without error, so the wave can hold
                     // fewer enemies than the XML lists.
