@@ -293,9 +293,9 @@ namespace Ascension.Levels
             localManager = contentManager;
             using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(LEVEL_FLAVOUR)))
             {
-                XmlSerializer flavourRetreiver = new XmlSerializer(typeof(List<LightweightLevelFlavour>));
+                XmlSerializer flavourRetriever = new XmlSerializer(typeof(List<LightweightLevelFlavour>));
               
-                levelFlavours.AddRange((List<LightweightLevelFlavour>)flavourRetreiver.Deserialize(reader));
+                levelFlavours.AddRange((List<LightweightLevelFlavour>)flavourRetriever.Deserialize(reader));
             }
             
             DeserializeLevelContents(contentManager);
