@@ -261,16 +261,16 @@ namespace Ascension.Levels
 
             if (theTutorial.CurrentTutorial != string.Empty)
             {
-                Vector2 tutorial1 = Tutorial.tutFont.MeasureString(theTutorial.CurrentTutorial);
+                Vector2 tutorialTextSize = Tutorial.tutFont.MeasureString(theTutorial.CurrentTutorial);
                 // The help box is 20% wider and taller than the text, with its left edge moved 10%
                 // of the text width left of centred text, so the padding is even. It sits at 75%
                 // of the safe-area height.
-                Rectangle tutorialRect = new Rectangle((int)(BackgroundManager.graphicsDevice.Viewport.TitleSafeArea.Center.X - tutorial1.X / 2 - (tutorial1.X * 0.1)),
-                    (int)(BackgroundManager.graphicsDevice.Viewport.TitleSafeArea.Height * 0.75f), (int)(tutorial1.X + (tutorial1.X * 0.2)),
-                    (int)(tutorial1.Y + tutorial1.Y * 0.2));
+                Rectangle tutorialRect = new Rectangle((int)(BackgroundManager.graphicsDevice.Viewport.TitleSafeArea.Center.X - tutorialTextSize.X / 2 - (tutorialTextSize.X * 0.1)),
+                    (int)(BackgroundManager.graphicsDevice.Viewport.TitleSafeArea.Height * 0.75f), (int)(tutorialTextSize.X + (tutorialTextSize.X * 0.2)),
+                    (int)(tutorialTextSize.Y + tutorialTextSize.Y * 0.2));
                 spriteBatch.Draw(Tutorial.tutorialBackground, tutorialRect, Color.Gray);
                 spriteBatch.DrawString(Tutorial.tutFont, theTutorial.CurrentTutorial,
-                    new Vector2(tutorialRect.Center.X - tutorial1.X / 2, tutorialRect.Center.Y - tutorial1.Y / 2), Color.White);
+                    new Vector2(tutorialRect.Center.X - tutorialTextSize.X / 2, tutorialRect.Center.Y - tutorialTextSize.Y / 2), Color.White);
             }
 
             #endregion
