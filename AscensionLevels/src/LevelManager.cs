@@ -353,23 +353,23 @@ namespace Ascension.Levels
         /// Loads level file levelN.xml (N = index + 1) together with its textures and music from
         /// the flavour at the same index.
         /// </summary>
-        private BasicLevel GetSpecificLevel(int levelIterator, XmlSerializer deserializer, ContentManager contentManager)
+        private BasicLevel GetSpecificLevel(int levelIndex, XmlSerializer deserializer, ContentManager contentManager)
         {
-            string levelName = string.Format(@"Levels\level{0}.xml", levelIterator + 1);
+            string levelName = string.Format(@"Levels\level{0}.xml", levelIndex + 1);
             using StreamReader levelReader = new StreamReader(TitleContainer.OpenStream(levelName));
 
             LightweightLevel theLwLevel = (LightweightLevel)deserializer.Deserialize(levelReader);
             List<Texture2D> theTextures = new List<Texture2D>();
 
-            LightweightLevelFlavour flavourToUse = levelFlavours[levelIterator];
+            LightweightLevelFlavour flavourToUse = levelFlavours[levelIndex];
             foreach (string backgroundPath in flavourToUse.TexturePaths)
                 theTextures.Add(contentManager.Load<Texture2D>(backgroundPath));
 
             List<Encounter> theEncounters = ParseEncounters(theLwLevel.Encounters);
 
-            Song theSong = contentManager.Load<Song>(levelFlavours[levelIterator].BackgroundMusicPath);
+            Song theSong = contentManager.Load<Song>(levelFlavours[levelIndex].BackgroundMusicPath);
 
-            BasicLevel theLevel = new BasicLevel(theEncounters, theTextures, theSong, levelIterator);
+            BasicLevel theLevel = new BasicLevel(theEncounters, theTextures, theSong, levelIndex);
 
             return theLevel;
         }
