@@ -484,7 +484,7 @@ namespace Ascension.Levels
         /// </summary>
         public void ContinueLevelAfterDefeat()
         {
-            bool bossWasActive = (!(BossFactory.TheFactory.BossIsActive == BossFactory.BossStyle.NONE));
+            bool bossWasActive = BossFactory.TheFactory.BossIsActive != BossFactory.BossStyle.NONE;
             LoadLevelParameters();
             if (bossWasActive)
             {
