@@ -396,22 +396,22 @@ namespace Ascension.Levels
 
         private void LoadEndlessContent(ContentManager localManager)
         {
-            int bgPath = theRandom.Next(levelFlavours.Count);
-            int musicPath = bgPath;
+            int backgroundIndex = theRandom.Next(levelFlavours.Count);
+            int musicIndex = backgroundIndex;
             // Music is always taken from a different flavour than the scenery. With a single
             // flavour this loop never ends, so at least two flavours are needed.
-            while (bgPath == musicPath)
+            while (backgroundIndex == musicIndex)
             {
-                musicPath = theRandom.Next(levelFlavours.Count);
+                musicIndex = theRandom.Next(levelFlavours.Count);
             }
 
             endlessTextures = new List<Texture2D>();
-            endlessLevelTrack = localManager.Load<Song>(levelFlavours[musicPath].BackgroundMusicPath);
+            endlessLevelTrack = localManager.Load<Song>(levelFlavours[musicIndex].BackgroundMusicPath);
             // The chosen song replaces the ENDLESS slot in the audio engine, so it plays
             // wherever that track is requested.
             GameObjectManager.TheAudioEngine.ReplaceSong(GameLibrary.Audio.AudioEngine.AudioTrack.ENDLESS, endlessLevelTrack);
 
-            LightweightLevelFlavour theLevelFlavour = levelFlavours[bgPath];
+            LightweightLevelFlavour theLevelFlavour = levelFlavours[backgroundIndex];
 
             foreach (String filePath in theLevelFlavour.TexturePaths)
             {
