@@ -9,6 +9,7 @@ using Ascension.GameObjects;
 using Ascension.GameObjects.Enemies;
 using Ascension.GameObjects.Enemies.Boss;
 using Ascension.ExtensionMethods;
+using GameLibrary.Audio;
 
 using System;
 
@@ -409,7 +410,7 @@ namespace Ascension.Levels
             endlessLevelTrack = localManager.Load<Song>(levelFlavours[musicIndex].BackgroundMusicPath);
             // The chosen song replaces the ENDLESS slot in the audio engine, so it plays
             // wherever that track is requested.
-            GameObjectManager.TheAudioEngine.ReplaceSong(GameLibrary.Audio.AudioEngine.AudioTrack.ENDLESS, endlessLevelTrack);
+            GameObjectManager.TheAudioEngine.ReplaceSong(AudioEngine.AudioTrack.ENDLESS, endlessLevelTrack);
 
             LightweightLevelFlavour theLevelFlavour = levelFlavours[backgroundIndex];
 
