@@ -150,11 +150,11 @@ namespace Ascension.Levels
             GameObjectManager.DestroyAllEnemies();
 
             // Setup the positions of our 3 pulsars:
-            int pulsarWidth = GameObject.AbsoluteScreenBoundings.Width;
+            int pulsarSpacing = GameObject.AbsoluteScreenBoundings.Width;
             // With the quarter width as spacing, i - 1 gives multiples -1, 0 and 1. The pulsars
             // sit left, centre and right. For example, on a 1280-wide area they sit at -320, 0 and
             // 320.
-            pulsarWidth /= 4;
+            pulsarSpacing /= 4;
             for (int i = 0; i < 3; i++)
             {
                 int multiple = i-1;
@@ -162,7 +162,7 @@ namespace Ascension.Levels
                 EnemyObject.EnemyParameters param = new EnemyObject.EnemyParameters()
                 {
                     EnemyType = ObjectType.PULSAR,
-                    XPos = multiple * pulsarWidth
+                    XPos = multiple * pulsarSpacing
                 };
                 #endregion
 
