@@ -68,7 +68,7 @@ namespace Ascension.Levels
         private static float scaleFactor = 2.5f;
 
         #region scroll manip
-        float offset;
+        float scrollRate;
 
         ScrollBehavior scrollingBehavior;
         #region private members
@@ -196,21 +196,21 @@ namespace Ascension.Levels
             {
                 case ScrollMotion.REGULAR:
                     // In steady motion the speed snaps to the table value. Easing starts from
-                    // whatever offset was last used.
-                    offset = speeds[(int)currentScrollStyle];
+                    // whatever scroll rate was last used.
+                    scrollRate = speeds[(int)currentScrollStyle];
                     break;
                 case ScrollMotion.SPEEDUP:
-                    offset = ProcessSpeedUp();
+                    scrollRate = ProcessSpeedUp();
                     break;
                 case ScrollMotion.SLOWDOWN:
-                    offset = ProcessSlowDown();
+                    scrollRate = ProcessSlowDown();
                     break;
                 case ScrollMotion.SLOWTOSTOP:
-                    offset = ProcessSlowToHalt();
+                    scrollRate = ProcessSlowToHalt();
                     break;
             }
             // Distance in this frame is the per-second rate times elapsed seconds.
-            screenpos.Y += time * offset;
+            screenpos.Y += time * scrollRate;
 
             if (scrollingBehavior == ScrollBehavior.STANDARD)
             {
@@ -274,35 +274,35 @@ namespace Ascension.Levels
         #region conditional statements
         private float ProcessSlowToHalt()
         {
-            offset -= slowdown;
-            // Easing ends when the offset reaches the target rate. The offset can pass it by up to
+            scrollRate -= slowdown;
+            // Easing ends when the scroll rate reaches the target rate. The rate can pass it by up to
             // one step, and REGULAR then snaps it back to the table value.
-            if (offset <= speeds[(int)nextScrollStyle])
+            if (scrollRate <= speeds[(int)nextScrollStyle])
             {
                 currentScrollStyle = nextScrollStyle;
                 scrollMotion = ScrollMotion.REGULAR;
             }
-            return offset;
+            return scrollRate;
         }
         private float ProcessSpeedUp()
         {
-            offset += speedup;
-            if (offset >= speeds[(int)nextScrollStyle])
+            scrollRate += speedup;
+            if (scrollRate >= speeds[(int)nextScrollStyle])
             {
                 currentScrollStyle = nextScrollStyle;
                 scrollMotion = ScrollMotion.REGULAR;
             }
-            return offset;
+            return scrollRate;
         }
         private float ProcessSlowDown()
         {
-            offset -= slowdown;
-            if (offset <= speeds[(int)nextScrollStyle])
+            scrollRate -= slowdown;
+            if (scrollRate <= speeds[(int)nextScrollStyle])
             {
                 currentScrollStyle = nextScrollStyle;
                 scrollMotion = ScrollMotion.REGULAR;
             }
-            return offset;
+            return scrollRate;
         }
         #endregion
         #endregion
