@@ -11,7 +11,7 @@ namespace Ascension.Levels
     public class BasicLevel 
     {
         private int levelIndex;
-        private List<Texture2D> levelTextureLocations = new List<Texture2D>();
+        private List<Texture2D> levelTextures = new List<Texture2D>();
         private List<Encounter> enemyEncounters = new List<Encounter>();
         private Song bgmTrack;
 
@@ -22,10 +22,10 @@ namespace Ascension.Levels
             set { levelIndex = value; }
         }
         
-        public List<Texture2D> LevelTextureLocations
+        public List<Texture2D> LevelTextures
         {
-            get { return levelTextureLocations; }
-            set { levelTextureLocations = value; }
+            get { return levelTextures; }
+            set { levelTextures = value; }
         }
         
         public List<Encounter> EnemyEncounters
@@ -48,7 +48,7 @@ namespace Ascension.Levels
         public BasicLevel(List<Encounter> encounters, List<Texture2D> texturesToUse, Song bgMusicToUse, int level)
         {
             enemyEncounters.AddRange(encounters);
-            levelTextureLocations.AddRange(texturesToUse);
+            levelTextures.AddRange(texturesToUse);
             bgmTrack = bgMusicToUse;
             levelIndex = level;
         }

@@ -421,7 +421,7 @@ namespace Ascension.Levels
                 case OptionSettings.GameplayStyle.CAMPAIGN:
                     Draw = DrawStandardAndEndless;
                     UpdateLevel = UpdateIntroduction;
-                    backGroundManager.LoadTextures(listOfLevels[currentLevel].LevelTextureLocations);
+                    backGroundManager.LoadTextures(listOfLevels[currentLevel].LevelTextures);
                     trackToSet = listOfLevels[currentLevel].BgmTrack;
                     break;
                 case OptionSettings.GameplayStyle.ENDLESS:
@@ -436,7 +436,7 @@ namespace Ascension.Levels
                     theTutorial = new Tutorial(localManager);
                     // The tutorial borrows the backdrop of a random campaign level and sets no
                     // music track.
-                    backGroundManager.LoadTextures(listOfLevels[theRandom.Next(listOfLevels.Count)].LevelTextureLocations);
+                    backGroundManager.LoadTextures(listOfLevels[theRandom.Next(listOfLevels.Count)].LevelTextures);
                     UpdateLevel = UpdateTutorial;
                     break;
                 // For any other style, Draw and UpdateLevel keep their previous handlers.
