@@ -55,7 +55,7 @@ namespace Ascension.Levels
         /// Index 3 is the centre column. Lanes are placed symmetrically around x = 0.
         /// </summary>
         private int[] xLocations = new int[TOTAL_COLUMNS];
-        private List<EnemyObject>[] listStructure = new List<EnemyObject>[TOTAL_COLUMNS];
+        private List<EnemyObject>[] columnEnemies = new List<EnemyObject>[TOTAL_COLUMNS];
 
         private bool waitingOnBoss;
         private bool bossActive;
@@ -108,9 +108,9 @@ namespace Ascension.Levels
 
         private void SetUpLists()
         {
-            for (int i = 0; i < listStructure.Length; i++)
+            for (int i = 0; i < columnEnemies.Length; i++)
             {
-                listStructure[i] = new List<EnemyObject>();
+                columnEnemies[i] = new List<EnemyObject>();
             }
         }
         private void SetUpArray(int width)
@@ -210,7 +210,7 @@ namespace Ascension.Levels
                 theLocation.X = xLocations[column];
                 current.Location = theLocation;
 
-                listStructure[column].Add(current);
+                columnEnemies[column].Add(current);
                 GameObjectManager.ReleaseTheHounds(current);
             }
             #endregion
@@ -221,9 +221,9 @@ namespace Ascension.Levels
         /// </summary>
         private void DoColumnCleanup()
         {
-            for (int i = 0; i < listStructure.Length; i++)
+            for (int i = 0; i < columnEnemies.Length; i++)
 			{
-			    ListExtensions.RemoveAll(listStructure[i], delegate(EnemyObject toCheck)
+			    ListExtensions.RemoveAll(columnEnemies[i], delegate(EnemyObject toCheck)
                 {
                     return !toCheck.IsBeingUsed;
                 });
@@ -270,13 +270,13 @@ namespace Ascension.Levels
         /// </summary>
         private bool IsValid(int targetColumn, float vertSpeed)
         {
-            if (listStructure[targetColumn].Count == 0)
+            if (columnEnemies[targetColumn].Count == 0)
             {
                 return true;
             }
 
             #region conditional statements
-            foreach (EnemyObject current in listStructure[targetColumn])
+            foreach (EnemyObject current in columnEnemies[targetColumn])
             {
                 // Speed Check:
                 if (current.Speed.Y < vertSpeed)
