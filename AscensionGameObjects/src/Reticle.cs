@@ -75,7 +75,7 @@ namespace Ascension.GameObjects
             // setting; full deflection moves speed × setting units per frame.
             Vector3 translationVector = new Vector3(CurrentState.ThumbSticks.Right, 0);
             translationVector = Vector3.Multiply(translationVector, speed * 
-                GameObjectManager.Settings.GetreticleSpeed());
+                GameObjectManager.Settings.GetReticleSpeed());
             Vector3 newLocation = Vector3.Add(location, translationVector);
             #endregion
 

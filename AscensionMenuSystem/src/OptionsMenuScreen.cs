@@ -49,7 +49,7 @@ namespace Ascension.MenuSystem
         /// </summary>
         private static OptionSettings.Volume currentSFXvolume;
         private static OptionSettings.Volume currentBGMvolume;
-        private static OptionSettings.reticleSpeed currentreticleSpeed;
+        private static OptionSettings.reticleSpeed currentReticleSpeed;
         private static bool rumble = false;
 
         #endregion
@@ -110,7 +110,7 @@ namespace Ascension.MenuSystem
         {
             ScreenManager.options.BGMVolume = currentBGMvolume;
             ScreenManager.options.SFXVolume = currentSFXvolume;
-            ScreenManager.options.SelectedreticleSpeed = currentreticleSpeed;
+            ScreenManager.options.SelectedReticleSpeed = currentReticleSpeed;
             ScreenManager.options.RumbleActivated = rumble;
         }
 
@@ -158,11 +158,11 @@ namespace Ascension.MenuSystem
         }
         private void reticleSpeedEntry_Selected(object sender, PlayerIndexEventArgs e)
         {
-            currentreticleSpeed = (OptionSettings.reticleSpeed)(((int)currentreticleSpeed) + 1); // increment current attempt
+            currentReticleSpeed = (OptionSettings.reticleSpeed)(((int)currentReticleSpeed) + 1); // increment current attempt
 
-            if ((int)currentreticleSpeed >= speeds.Length)
+            if ((int)currentReticleSpeed >= speeds.Length)
             {
-                currentreticleSpeed = (OptionSettings.reticleSpeed)(0);              // reset iterator
+                currentReticleSpeed = (OptionSettings.reticleSpeed)(0);              // reset iterator
             }
 
             SaveSettings();
@@ -179,7 +179,7 @@ namespace Ascension.MenuSystem
             currentSFXvolume = ScreenManager.options.SFXVolume;
             currentBGMvolume = ScreenManager.options.BGMVolume;
             rumble = ScreenManager.options.RumbleActivated;
-            currentreticleSpeed = ScreenManager.options.SelectedreticleSpeed;
+            currentReticleSpeed = ScreenManager.options.SelectedReticleSpeed;
             currentSongKey = ScreenManager.theAudioEngine.CurrentTrack;
             SetMenuEntryText();
             // Must follow SetMenuEntryText, because the width depends on the current labels.
@@ -195,7 +195,7 @@ namespace Ascension.MenuSystem
             // Option values must lie in 0..3 here. Larger values throw when indexing the arrays.
             sfxVolumeEntry.Text = Lang.EntrySFXVolumeAdjust + ":  " + volumes[(int)currentSFXvolume];
             bgmVolumeEntry.Text = Lang.EntryBGMVolAdjust + ":  " + volumes[(int)currentBGMvolume];
-            reticleSpeedEntry.Text = "Reticle Speed: " + speeds[(int)currentreticleSpeed];
+            reticleSpeedEntry.Text = "Reticle Speed: " + speeds[(int)currentReticleSpeed];
             rumbleEntry.Text = Lang.EntryRumbleToggle + ":  " + ((rumble) ? Lang.SelectionOn : Lang.SelectionOff);
         }
 

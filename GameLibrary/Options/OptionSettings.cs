@@ -51,7 +51,7 @@ namespace GameLibrary.Options
         public GameplayStyle GameType { get; set; }
         public Volume BGMVolume { get; set; }
         public Volume SFXVolume { get; set; }
-        public reticleSpeed SelectedreticleSpeed { get; set; }
+        public reticleSpeed SelectedReticleSpeed { get; set; }
         public bool RumbleActivated { get; set; }
         public bool IsHardMode { get; set; }
 
@@ -60,7 +60,7 @@ namespace GameLibrary.Options
             GameType = GameplayStyle.CAMPAIGN;
             BGMVolume = Volume.MEDIUM;
             SFXVolume = Volume.MEDIUM;
-            SelectedreticleSpeed = reticleSpeed.STANDARD;
+            SelectedReticleSpeed = reticleSpeed.STANDARD;
             RumbleActivated = true;
             game.Services.AddService(typeof(IOptionSettings), this);
         }
@@ -68,9 +68,9 @@ namespace GameLibrary.Options
         /// <summary>
         /// Multiplier applied to the reticle's speed for the selected reticle speed.
         /// </summary>
-        public float GetreticleSpeed()
+        public float GetReticleSpeed()
         {
-            return reticleMultipliers[(int)SelectedreticleSpeed];
+            return reticleMultipliers[(int)SelectedReticleSpeed];
         }
     }
 }

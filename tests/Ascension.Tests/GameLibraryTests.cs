@@ -45,12 +45,12 @@ namespace Ascension.Tests
             float previous = 0;
             for (var speed = OptionSettings.reticleSpeed.SLOW; speed <= OptionSettings.reticleSpeed.VERY_FAST; speed++)
             {
-                options.SelectedreticleSpeed = speed;
-                Assert.True(options.GetreticleSpeed() > previous);
-                previous = options.GetreticleSpeed();
+                options.SelectedReticleSpeed = speed;
+                Assert.True(options.GetReticleSpeed() > previous);
+                previous = options.GetReticleSpeed();
             }
-            options.SelectedreticleSpeed = OptionSettings.reticleSpeed.STANDARD;
-            Assert.Equal(1f, options.GetreticleSpeed());
+            options.SelectedReticleSpeed = OptionSettings.reticleSpeed.STANDARD;
+            Assert.Equal(1f, options.GetReticleSpeed());
         }
 
         [Fact]

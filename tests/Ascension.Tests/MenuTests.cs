@@ -23,13 +23,13 @@ namespace Ascension.Tests
                     .Press(Buttons.B).Until("main menu again", GameScript.IsTop<MainMenuScreen>)
                     .Until("values kept", () =>
                     {
-                        Assert.Equal(OptionSettings.reticleSpeed.FAST, GameScript.Menus.options.SelectedreticleSpeed);
+                        Assert.Equal(OptionSettings.reticleSpeed.FAST, GameScript.Menus.options.SelectedReticleSpeed);
                         Assert.Equal(OptionSettings.Volume.HIGH, GameScript.Menus.options.BGMVolume);
                         return true;
                     })
                     .Choose("Ascension - Options").Until("options", GameScript.IsTop<OptionsMenuScreen>)
                     .Choose("Reticle Speed: Fast")
-                    .Until("next step", () => GameScript.Menus.options.SelectedreticleSpeed == OptionSettings.reticleSpeed.VERY_FAST)
+                    .Until("next step", () => GameScript.Menus.options.SelectedReticleSpeed == OptionSettings.reticleSpeed.VERY_FAST)
                     .Run();
             });
         }
